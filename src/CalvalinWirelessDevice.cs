@@ -1,7 +1,7 @@
 namespace F3507gAPI
 {
-    using Gardetix.MobileComputing.Pcsw.Card;
-    using Gardetix.MobileComputing.Pcsw.SMS.Utility;
+    using Semc.MobileComputing.Pcsw.Card;
+    using Semc.MobileComputing.Pcsw.SMS.Utility;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -1751,7 +1751,7 @@ namespace F3507gAPI
 
         public int WriteLogToFile(string fileName)
         {
-            if (!Gardetix.MobileComputing.Pcsw.Card.Log.TheLog().SaveLog(fileName))
+            if (!Semc.MobileComputing.Pcsw.Card.Log.TheLog().SaveLog(fileName))
             {
                 return 0x3f3;
             }

@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class DeviceCommunicatingEventArgs
+    public partial class DeviceCommunicatingEventArgs
     {
         /// <summary>
         /// Indicates the Device Path of the related device.

@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class DeviceInsertedEventArgs
+    public partial class DeviceInsertedEventArgs
     {
         /// <summary>
         /// Indicates the Product ID of the related device.

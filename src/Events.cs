@@ -4,7 +4,7 @@ namespace F3507gAPI
 {
     #region DeviceCommunicating delegate and Eventargs
 
-    public class DeviceCommunicatingEventArgs : System.EventArgs
+    public partial class DeviceCommunicatingEventArgs : System.EventArgs
     {
         bool myIsCommunicating;
         int myErrorCode;
@@ -22,7 +22,7 @@ namespace F3507gAPI
 
     #region DeviceInserted delegate and EventArgs  
 
-    public class DeviceInsertedEventArgs : System.EventArgs
+    public partial class DeviceInsertedEventArgs : System.EventArgs
     {
         bool myIsInserted;
         int myErrorCode;
@@ -39,7 +39,7 @@ namespace F3507gAPI
     #endregion
 
     #region ConnectionStatusChanged delegate and EventArgs
-    public class ConnectionStatusEventArgs : System.EventArgs
+    public partial class ConnectionStatusEventArgs : System.EventArgs
     {
         ConnectionState myState;
         ConnectionType myConnectionType;

@@ -11,7 +11,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.SIMLockStatusEvent event.
   /// </summary>
-  public class SIMLockStatusEventArgs : EventArgs
+  public partial class SIMLockStatusEventArgs : EventArgs
   {
     private LockType myLock = LockType.Unknown;
     private int myErrorCode;
@@ -86,7 +86,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.SIMUnlockRetryEvent event.
   /// </summary>
-  public class SIMUnlockRetryEventArgs : EventArgs
+  public partial class SIMUnlockRetryEventArgs : EventArgs
   {
     private int myPin1Attempts;
     private int myPin2Attempts;
@@ -138,7 +138,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.SIMUnlockEvent event.
   /// </summary>
-  public class SIMUnlockEventArgs : EventArgs
+  public partial class SIMUnlockEventArgs : EventArgs
   {
     private bool mySuccess;
     private int myErrorCode;
@@ -197,7 +197,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.FacilityLockEvent event/>
   /// </summary>
-  public class FacilityLockEventArgs : EventArgs
+  public partial class FacilityLockEventArgs : EventArgs
   {
     int myErrorCode;
     bool mySIMLockEnabled;
@@ -252,7 +252,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.RadioStateEvent event/>
   /// </summary>
-  public class RadioEventArgs : EventArgs
+  public partial class RadioEventArgs : EventArgs
   {
     private bool myIsOn;
     private bool myIsTurningOn;
@@ -346,7 +346,7 @@ namespace F3507gAPI
         myNetworkCode = System.String.Empty;
       }
 
-      if(myDevice.CardCore.Network.Service.ServiceType == ServiceType.NoService &&
+      if(myDevice.CardCore.Network.Service.ServiceType == ServiceType.None &&
         myDevice.CardCore.Network.Service.LatestATCmdResult == ATCmdResult.Error_CME)
       {
         Log.API("NetworkStatusEventArgs. Erroe! Error code = " + myDevice.CardCore.Network.Service.ErrorCode);
@@ -411,7 +411,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.SignalStrengthEvent event/>
   /// </summary>
-  public class SignalStrengthEventArgs : EventArgs
+  public partial class SignalStrengthEventArgs : EventArgs
   {
     private int myBars;
     private int myErrorCode;
@@ -438,7 +438,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.SMSsAvailableEvent event.
   /// </summary>
-  public class SMSNotificationEventArgs : EventArgs
+  public partial class SMSNotificationEventArgs : EventArgs
   {
     private string myTimestamp;
     private string myType;
@@ -483,7 +483,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.GPSDeviceFoundEvent event.
   /// </summary>
-  public class GPSDeviceFoundEventArgs : EventArgs
+  public partial class GPSDeviceFoundEventArgs : EventArgs
   {
     private bool myIsFound;
     private int myPortNumber;
@@ -529,7 +529,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.GPSModeChangedEvent event/>
   /// </summary>
-  public class GPSModeChangedEventArgs : EventArgs
+  public partial class GPSModeChangedEventArgs : EventArgs
   {
     int myErrorCode;
     GPSMode myMode;
@@ -575,7 +575,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.GPSStatusEvent event.
   /// </summary>
-  public class GPSStatusEventArgs : EventArgs
+  public partial class GPSStatusEventArgs : EventArgs
   {
     private GPSStatus myStatus;
     private int myErrorCode;
@@ -605,7 +605,7 @@ namespace F3507gAPI
   /// <summary>
   /// EventArgs for F3507gAPI.PLMNsIdentifiedEvent event.
   /// </summary>
-  public class PLMNsIdentifiedEventArgs : EventArgs
+  public partial class PLMNsIdentifiedEventArgs : EventArgs
   {
     private ArrayList myNetworks;
     private int myErrorCode;

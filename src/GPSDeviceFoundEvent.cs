@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class GPSDeviceFoundEventArgs
+    public partial class GPSDeviceFoundEventArgs
     {
         /// <summary>
         /// Constructor

@@ -230,7 +230,7 @@ namespace F3507gAPI
       {
         return RadioState.RadioTurningOff;
       }
-      else if(myCard.Network.Service.Registration == RegistrationType.RegistrationDenied)
+      else if(myCard.Network.Service.Registration == RegistrationType.Denied)
       {
         return RadioState.RegistrationDenied;
       }

@@ -9,6 +9,7 @@ namespace F3507gAPI
         /// Availability is unkown
         /// </summary>
         Unavail,
+        Unknown = 0,
 
         /// <summary>
         /// Network is available
@@ -24,7 +25,7 @@ namespace F3507gAPI
         /// Network is forbidden
         /// </summary>
         Forbidden
-    }
+    };   // Availablity
 
     /// <summary>
     /// Network availability info

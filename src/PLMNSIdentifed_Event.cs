@@ -8,7 +8,7 @@ namespace F3507gAPI
 	/// <summary>
 	/// Defines the event and contains needed data
 	/// </summary>
-	public class PLMNsIdentifiedEventArgs
+	public partial class PLMNsIdentifiedEventArgs
 	{
 		/// <summary>
 		/// Constructor

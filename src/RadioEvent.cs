@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class RadioEventArgs
+    public partial class RadioEventArgs
     {
         /// <summary>
         /// Constructor

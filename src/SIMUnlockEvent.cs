@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class SIMUnlockEventArgs
+    public partial class SIMUnlockEventArgs
     {
         /// <summary>
         /// Constructor

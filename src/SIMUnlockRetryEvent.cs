@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class SIMUnlockRetryEventArgs
+    public partial class SIMUnlockRetryEventArgs
     {
         /// <summary>
         /// Constructor

@@ -8,7 +8,7 @@ namespace F3507gAPI
     /// <summary>
     /// Defines the event and contains needed data
     /// </summary>
-    public class SMSNotificationEventArgs
+    public partial class SMSNotificationEventArgs
     {
         /// <summary>
         /// Constructor

@@ -1,4 +1,4 @@
-using Gardetix.MobileComputing.Pcsw.Card;
+using Semc.MobileComputing.Pcsw.Card;
 using Microsoft.Win32;
 using System.Threading;
 using System.Collections.Generic;
@@ -397,7 +397,7 @@ namespace F3507gAPI
 
             if (myCard.Connection.Status.IsValid)
             {
-                if (myCard.Connection.Status.Reason != Gardetix.MobileComputing.Pcsw.Card.ConnectionReason.Success)
+                if (myCard.Connection.Status.Reason != Semc.MobileComputing.Pcsw.Card.ConnectionReason.Success)
                 {
                     Log.Error("Connection State " + cs + " Reason " + myCard.Connection.Status.Reason);
                 }
