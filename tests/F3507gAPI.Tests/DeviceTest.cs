@@ -47,7 +47,7 @@ namespace F3507gAPI.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
         }
 
-        /// <summary>Opens the API on the default settings changed by "key=value" entries.</summary>
+        /// <summary>Opens the API on the default settings changed by "key=value" entries ("key=" drops one).</summary>
         protected void Open(params string[] settings)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
@@ -56,7 +56,7 @@ namespace F3507gAPI.Tests
                 values[entry.Substring(0, entry.IndexOf('='))] = entry.Substring(entry.IndexOf('=') + 1);
             }
             string file = Path.Combine(Folder, "module.settings");
-            File.WriteAllLines(file, values.Select(v => v.Key + "=" + v.Value));
+            File.WriteAllLines(file, values.Where(v => v.Value != "").Select(v => v.Key + "=" + v.Value));
             Environment.SetEnvironmentVariable("F3507GAPI_MODULE_SETTINGS", file);
             Assert.Equal(0, Device.Open());
         }
