@@ -1749,6 +1749,7 @@ namespace F3507gAPI
                     Log.API("   Authentication.Password= ******");
                     Log.API("   Authentication.UserName= " + myConnectionProfileManager.ActiveProfile.UserName);
                     Log.API("   Authentication.Name= " + myConnectionProfileManager.ActiveProfile.Name);
+                    SetAuthenticationProtocols();
                     Log.API("Main <<<<<<Connect>>>>>");
                     Log.API("   ActiveProfile.APN= " + myConnectionProfileManager.ActiveProfile.Apn);
                     Log.API("   ActiveProfile.UserName= " + myConnectionProfileManager.ActiveProfile.UserName);

@@ -36,6 +36,15 @@ namespace F3507gAPI.Tests
 
         protected CalvalinWirelessDevice Device = new CalvalinWirelessDevice();
 
+        /// <summary>Each test starts without stored profiles.</summary>
+        protected DeviceTest()
+        {
+            foreach (string profiles in Directory.GetFiles(Folder, "config*", SearchOption.AllDirectories))
+            {
+                File.Delete(profiles);
+            }
+        }
+
         static DeviceTest()
         {
             // Profiles are written to the user's application data folder: one of this run's.
