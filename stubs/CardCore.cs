@@ -36,7 +36,6 @@ namespace Semc.MobileComputing.Pcsw.Card
         /// <summary>Taken by every command and every change the module makes by itself.</summary>
         internal readonly object Sync = new object();
         internal readonly DeviceGcxx Module;
-        internal readonly Ras RasEntry;
 
         private readonly object queueLock = new object();
         private readonly Queue<Action> queue = new Queue<Action>();
@@ -48,7 +47,6 @@ namespace Semc.MobileComputing.Pcsw.Card
         public CardCore(IDevice device, IRas ras, IGpsDevice gps)
         {
             Module = (DeviceGcxx)device;
-            RasEntry = (Ras)ras;
             Startup = new StartupDomain(this);
             Hardware = new HardwareSettings(this);
             Network = new NetworkDomain(this);
@@ -299,7 +297,6 @@ namespace Semc.MobileComputing.Pcsw.Card
         public UnlockStateData UnlockState { get; private set; }
         public LockRetryData LockRetryData { get; private set; }
         public FacilityLockData FacilityLockData { get; private set; }
-        internal PapChapEntry PapChapEntry { get; private set; }
 
         internal void PowerOn()
         {
@@ -343,7 +340,6 @@ namespace Semc.MobileComputing.Pcsw.Card
         {
             lock (card.Sync)
             {
-                Radio.CfunEnableSent = true;
                 if (!Radio.W_DisableIsBlocking)
                 {
                     Radio.IsOn = true;
@@ -463,9 +459,9 @@ namespace Semc.MobileComputing.Pcsw.Card
             }
         }
 
+        /// <summary>Hands the authentication entry to the module, which the stand-in notes in its log.</summary>
         public void SetPapChapData(PapChapEntry entry)
         {
-            PapChapEntry = entry;
             card.LogString(LogLevels.Card, "PAP/CHAP entry " + entry.index + ": user " + entry.userID +
                 ", protocols " + entry.authenticationProtocols);
         }
@@ -889,10 +885,9 @@ namespace Semc.MobileComputing.Pcsw.Card
             }
         }
 
-        /// <summary>Sets up the dial-up entry for an APN.</summary>
+        /// <summary>Sets up the dial-up entry for an APN, which the stand-in notes in its log.</summary>
         public void SetUpRas(string apn)
         {
-            card.RasEntry.Apn = apn;
             card.LogString(LogLevels.Card, "RAS entry set up for APN " + apn);
         }
 

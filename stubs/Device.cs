@@ -82,9 +82,8 @@ namespace Semc.MobileComputing.Pcsw.Device
     {
     }
 
-    /// <summary>The dial-up (RAS) entry that the card sets up for the module.</summary>
+    /// <summary>Dial-up networking (RAS); the card core notes the entries it sets up in its log.</summary>
     public class Ras : IRas
     {
-        internal string Apn { get; set; } = "";
     }
 }

@@ -1,4 +1,3 @@
-using System.Threading;
 using Xunit;
 
 namespace F3507gAPI.Tests
@@ -56,7 +55,7 @@ namespace F3507gAPI.Tests
             // NoDevice: the module reported that there is no card.
             Device = new CalvalinWirelessDevice();
             Open("module.present=0");
-            Thread.Sleep(300);
+            WaitFor(() => Device.GetCurrentState() == RadioState.NoDevice);
             Assert.Equal("", Device.GetDeviceType(ref err));
             Assert.Equal(1100, err);
         }

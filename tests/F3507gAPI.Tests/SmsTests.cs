@@ -30,7 +30,8 @@ namespace F3507gAPI.Tests
 
             Assert.Equal(0, Device.CloseSMSUtility());
             WaitFor(() => Application.OpenForms.Count == 0, 10000);
-            Assert.Equal(0, Device.LaunchSMSUtility());
+            // The window's thread ends just after the window: until then a launch is refused.
+            WaitFor(() => Device.LaunchSMSUtility() == 0, 10000);
             WaitFor(() => OpenList() != null, 10000);
             Assert.Equal(0, Device.CloseSMSUtility());
             WaitFor(() => Application.OpenForms.Count == 0, 10000);
