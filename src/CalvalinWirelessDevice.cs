@@ -498,6 +498,22 @@ namespace F3507gAPI
                     {
                         this.theDevice.StartNotify(EventType.PLMNSelectionModeEvent);
                     }
+                    if (this.toBeNotified.Contains(EventType.GPSDeviceFoundEvent))
+                    {
+                        this.theDevice.StartNotify(EventType.GPSDeviceFoundEvent);
+                    }
+                    if (this.toBeNotified.Contains(EventType.GPSStatusEvent))
+                    {
+                        this.theDevice.StartNotify(EventType.GPSStatusEvent);
+                    }
+                    if (this.toBeNotified.Contains(EventType.GPSModeChangedEvent))
+                    {
+                        this.theDevice.StartNotify(EventType.GPSModeChangedEvent);
+                    }
+                    if (this.toBeNotified.Contains(EventType.SMSNotificationEvent))
+                    {
+                        this.theDevice.StartNotify(EventType.SMSNotificationEvent);
+                    }
                 }
             }
         }

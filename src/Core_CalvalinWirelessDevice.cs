@@ -1664,7 +1664,7 @@ namespace F3507gAPI
             StringBuilder protocols = new StringBuilder();
             myPapChapEntry.index = 1; //Only one possible, default profile can't be deleted
             myPapChapEntry.bearerType = 1;
-            myPapChapEntry.userID = myConnectionProfileManager.ActiveProfile.Name;
+            myPapChapEntry.userID = myConnectionProfileManager.ActiveProfile.UserName;
             myPapChapEntry.password = myConnectionProfileManager.ActiveProfile.Password;
             myPapChapEntry.authenticationProtocols = myConnectionProfileManager.ActiveProfile.AuthenticationProtocols;
             myPapChapEntry.ask4password = myConnectionProfileManager.ActiveProfile.AskForPwd;            

@@ -9,7 +9,7 @@ namespace F3507gAPI.Tests
     {
         private static Profile NewProfile(string name, string apn)
         {
-            return new Profile { profileName = name, apn = apn, name = "user", password = "secret", authenticationProtocols = "00111" };
+            return new Profile { profileName = name, apn = apn, name = "carol", password = "secret", authenticationProtocols = "00111" };
         }
 
         private static Profile[] Profiles(ArrayList list)
@@ -101,7 +101,7 @@ namespace F3507gAPI.Tests
             Device.DisableLogging();
             string text = File.ReadAllText(log);
             Assert.Contains("RAS entry set up for APN online.telia.se", text);
-            Assert.Contains("PAP/CHAP entry 1: user Card, protocols 00111", text);
+            Assert.Contains("PAP/CHAP entry 1: user carol, protocols 00111", text);
         }
 
         [Fact]

@@ -46,5 +46,23 @@ namespace F3507gAPI.Tests
             Device.GetDataCounters(ref err);
             Assert.Equal(1500, err);
         }
+
+        [Fact]
+        public void AnotherObjectKeepsItsGpsEventsAfterAReset()
+        {
+            OpenRegistered();
+            CalvalinWirelessDevice other = new CalvalinWirelessDevice();
+            Assert.Equal(0, other.Open());
+            Recorder<GPSModeChangedEventArgs> modes = new Recorder<GPSModeChangedEventArgs>();
+            other.RegisterCallback(EventType.GPSModeChangedEvent, new GPSModeChangedEventhandler(modes.Add));
+            other.StartNotify(EventType.GPSModeChangedEvent);
+
+            Assert.Equal(0, Device.Reset());
+            int err = -1;
+            WaitFor(() => other.GetNetworkStatus(ref err).hasService);
+            Assert.Equal(0, other.EnableGPS(GPSMode.Standalone, 4));
+            Assert.Equal(4, modes.WaitFor(e => e.Mode == GPSMode.Standalone).FixInterval);
+            other.Close();
+        }
     }
 }
