@@ -70,12 +70,14 @@ namespace F3507gAPI.Tests
             Assert.Equal(0, Device.Open());
         }
 
-        /// <summary>Opens the API and waits until the module has reported in.</summary>
+        /// <summary>Opens the API and waits until the module and its SIM have reported in.</summary>
         protected void OpenReady(params string[] settings)
         {
             Open(settings);
             int err = -1;
             WaitFor(() => { Device.GetIMEI(ref err); return err == 0; });
+            // Past Initializing the SIM's state is known; 1001 (retry soon) until its files are read.
+            WaitFor(() => { Device.GetIMSI(ref err); return Device.GetCurrentState() > RadioState.Initializing && err != 1001; });
         }
 
         /// <summary>Opens the API and waits until the module is registered on a network.</summary>
