@@ -151,8 +151,8 @@ namespace F3507gAPI
         {
             if (this.ProfileExists(id))
             {
-                ProfileManualOverride = true;
                 myPrimaryUserProfile = this.myCustomizedProfileData.GetProfileByID(id);
+                ProfileManualOverride = true;
                 return true;
             }
             return false;
@@ -202,7 +202,7 @@ namespace F3507gAPI
             if (!myDevice.CardCore.Subscriber.Sim.IsValid)
                 return;
 
-            if (mcc == 0 || mnc2 == 0 || mnc3 == 0)
+            if (mcc == 0)
             {
                 return;
             }
@@ -238,6 +238,7 @@ namespace F3507gAPI
                 case Semc.MobileComputing.Pcsw.Card.MncLengthType.InvalidChecksum:
                     {
                         //no match
+                        myProviderProfile = null;
                         break;
                     }
                 case Semc.MobileComputing.Pcsw.Card.MncLengthType.Mnc2Digit:
@@ -367,14 +368,15 @@ namespace F3507gAPI
                 {
                     try
                     {
-                        Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        if (stream.Length > 0)
+                        using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
-                            //user or all user
-                            Log.API("ProfileManager loading customized data from disk");
-                            myCustomizedProfileData = (CustomizedProfilesData)formatter.Deserialize(stream);
+                            if (stream.Length > 0)
+                            {
+                                //user or all user
+                                Log.API("ProfileManager loading customized data from disk");
+                                myCustomizedProfileData = (CustomizedProfilesData)formatter.Deserialize(stream);
+                            }
                         }
-                        stream.Close();
                     }
                     catch (SystemException e)
                     {

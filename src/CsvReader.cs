@@ -120,7 +120,8 @@ namespace F3507gAPI
                             profile.Name = stringConnectionList[index + 2];
                             profile.Apn = stringConnectionList[index + 3];
                             profile.UserName = stringConnectionList[index + 4];
-                            profile.Password = stringConnectionList[index + 5];
+                            if (stringConnectionList.Length > index + 5)
+                                profile.Password = stringConnectionList[index + 5];
                             if (stringConnectionList.Length > index + 6)
                                 profile.DnsAddress = stringConnectionList[index + 6];
 
@@ -223,7 +224,7 @@ namespace F3507gAPI
         {
             List<string[]> toReturn = new List<string[]>();
 
-            File.Create("test.txt");
+            File.Create("test.txt").Close();
 
             if (File.Exists(fileName))
             {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -43,7 +44,15 @@ namespace F3507gAPI.Tests
             Profile changed = added;
             changed.apn = "online.telia.se";
             Assert.Equal(0, Device.ModifyProfile(changed));
+            // The profile's listeners see the chosen profile from the first notice on.
+            int session = 0;
+            Core_CalvalinWirelessDevice core = Core_CalvalinWirelessDevice.GetCalvalinDevice(ref session);
+            List<string> seen = new List<string>();
+            core.ConnectionProfileManager.ProfileEventHandler += (sender, e) => seen.Add(core.ConnectionProfileManager.ActiveProfile?.Name);
             Assert.Equal(0, Device.SetCurrentProfile(id));
+            core.Close();
+            Assert.NotEmpty(seen);
+            Assert.All(seen, name => Assert.Equal("Work", name));
             CurrentProfile current = Device.GetCurrentProfile(ref err);
             Assert.Equal(0, err);
             Assert.Equal(id, current.id);
@@ -51,7 +60,9 @@ namespace F3507gAPI.Tests
 
             Device.Close();
             Device = new CalvalinWirelessDevice();
-            OpenReady();
+            Open();
+            // Reading the operator list leaves no file open.
+            File.Open("test.txt", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Assert.Equal("online.telia.se", Profiles(Device.GetProfileList(ref err)).Single(p => p.id == id).apn);
             Assert.Equal(0, Device.DeleteProfile(id));
             Assert.DoesNotContain(Profiles(Device.GetProfileList(ref err)), p => p.id == id);
