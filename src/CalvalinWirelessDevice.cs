@@ -1313,6 +1313,8 @@ namespace F3507gAPI
             this.resetMutex = new Mutex(true, "++CalvalinDeviceReset", out createdNew);
             if (!createdNew)
             {
+                this.resetMutex.Close();
+                this.resetMutex = null;
                 return 0x3f3;
             }
             this.activeReset = true;

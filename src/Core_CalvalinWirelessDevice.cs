@@ -2418,7 +2418,8 @@ namespace F3507gAPI
             
             // Subscribers are called synchronously before the reset command, so they run while the
             // module is still up.
-            ResetEvent(this);
+            if (ResetEvent != null)
+                ResetEvent(this);
             // Sends the reset command to the module hardware.
             myCard.Hardware.ResetModule();
             // Polls ResetDone every 100 ms for at most 1200 rounds, which is about 120 seconds;

@@ -8,6 +8,18 @@ namespace F3507gAPI.Tests
         [Fact]
         public void ResetBringsTheSessionAndItsCallbacksBack()
         {
+            // The module resets when no reset subscriber is there too.
+            int session = 0;
+            Core_CalvalinWirelessDevice core = Core_CalvalinWirelessDevice.GetCalvalinDevice(ref session);
+            try
+            {
+                Assert.Equal(0, core.Reset());
+            }
+            finally
+            {
+                core.Close();
+            }
+
             OpenReady();
             Recorder<RadioEventArgs> radio = new Recorder<RadioEventArgs>();
             Device.RegisterCallback(EventType.RadioEvent, new RadioEventhandler(radio.Add));
