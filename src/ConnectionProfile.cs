@@ -193,6 +193,7 @@ namespace F3507gAPI
         internal ConnectionProfile(ConnectionProfile profile)
         {
             myMcc = profile.MobileCountryCode;
+            myThreeDigitMnc = profile.ThreeDigitMnc;
             myName = profile.Name;
             myUsername = profile.UserName;
             myPassword = profile.Password;
@@ -226,6 +227,7 @@ namespace F3507gAPI
             }
 
             //For QMI only
+            myId = profile.ID;
             myAuthenticationProtocols = profile.AuthenticationProtocols;
             myAskForPwd = profile.AskForPwd;
         }
