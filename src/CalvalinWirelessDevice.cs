@@ -430,7 +430,7 @@ namespace F3507gAPI
         {
             bool createdNew;
             this.resetMutex = new Mutex(false, "++CalvalinDeviceReset", out createdNew);
-            this.resetMutex.WaitOne(0x2bf20, true);
+            this.resetMutex.WaitOne(180000, true);
             this.resetMutex.ReleaseMutex();
             this.resetMutex.Close();
             this.resetMutex = null;
@@ -568,7 +568,7 @@ namespace F3507gAPI
             Log.API("Open()");
             if (this.isOpen || this.activeReset)
             {
-                return 0x3ec;
+                return (int)Errors.API_ALREADY_OPEN;
             }
             bool createdNew;
             this.resetMutex = new Mutex(false, "++CalvalinDeviceReset", out createdNew);
@@ -576,19 +576,19 @@ namespace F3507gAPI
             this.resetMutex = null;
             if (!createdNew)
             {
-                return 0x44d;
+                return (int)Errors.NO_DEVICE_ACCESS;
             }
             if (this.isOpening || this.isClosing)
             {
-                return 0x3ed;
+                return (int)Errors.API_NOT_READY_FOR_OPERATION;
             }
             this.isOpening = true;
             this.toBeNotified = new List<EventType>();
             this.theDevice = Core_CalvalinWirelessDevice.GetCalvalinDevice(ref this.instanceId);
-            if ((this.theDevice == null) && (this.instanceId == 0x65))
+            if ((this.theDevice == null) && (this.instanceId == 101))
             {
                 this.isOpening = false;
-                return 0x44d;
+                return (int)Errors.NO_DEVICE_ACCESS;
             }
             this.SetupEvents();
             this.isOpen = true;
@@ -601,11 +601,11 @@ namespace F3507gAPI
             Log.API("Close()");
             if (!this.isOpen || this.isOpening)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             if (this.isClosing)
             {
-                return 0x3ed;
+                return (int)Errors.API_NOT_READY_FOR_OPERATION;
             }
             this.isClosing = true;
             this.theDevice.DeregisterCallback(EventType.DeviceInsertedEvent, new DeviceInsertedEventhandler(this.OnCardInserted));
@@ -636,11 +636,10 @@ namespace F3507gAPI
             Log.API("GetIMEI()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string imei = "";
-            imei = this.theDevice.GetIMEI(ref err);
+            string imei = this.theDevice.GetIMEI(ref err);
             Log.API("   GetIMEI error: " + err);
             Log.API("   IMEI: " + imei);
             return imei;
@@ -651,11 +650,10 @@ namespace F3507gAPI
             Log.API("GetIMSI()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string imsi = "";
-            imsi = this.theDevice.GetIMSI(ref err);
+            string imsi = this.theDevice.GetIMSI(ref err);
             Log.API("   GetIMSI error: " + err);
             Log.API("   IMSI: " + imsi);
             return imsi;
@@ -666,11 +664,10 @@ namespace F3507gAPI
             Log.API("GetICCID()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string iccid = "";
-            iccid = this.theDevice.GetICCID(ref err);
+            string iccid = this.theDevice.GetICCID(ref err);
             Log.API("   ICCID error: " + err);
             Log.API("   ICCID: " + iccid);
             return iccid;
@@ -681,7 +678,7 @@ namespace F3507gAPI
             Log.API("GetMCC()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
             int mcc = this.theDevice.GetMCC(ref err);
@@ -695,7 +692,7 @@ namespace F3507gAPI
             Log.API("GetMNC()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
             int mnc = this.theDevice.GetMNC(ref err);
@@ -709,11 +706,10 @@ namespace F3507gAPI
             Log.API("GetMSISDN()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string msisdn = "";
-            msisdn = this.theDevice.GetMSISDN(ref err);
+            string msisdn = this.theDevice.GetMSISDN(ref err);
             Log.API("   MSIIDN error: " + err);
             Log.API("   MSIIDN: " + msisdn);
             return msisdn;
@@ -724,7 +720,7 @@ namespace F3507gAPI
             Log.API("SetRadioState(" + turnOn + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetRadioState(turnOn, RadioMode.ThreeGPreferred);
         }
@@ -734,7 +730,7 @@ namespace F3507gAPI
             Log.API("SetRadioState(" + turnOn + "," + radioMode + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetRadioState(turnOn, radioMode);
         }
@@ -744,7 +740,7 @@ namespace F3507gAPI
             Log.API("GetRadioState()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return false;
             }
             bool radiostate = this.theDevice.GetRadioState(ref err);
@@ -758,11 +754,10 @@ namespace F3507gAPI
             Log.API("GetDeviceType()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string deviceType = "";
-            deviceType = this.theDevice.GetDeviceType(ref err);
+            string deviceType = this.theDevice.GetDeviceType(ref err);
             Log.API("   DeviceType error: " + err);
             Log.API("   DeviceType: " + deviceType);
             return deviceType;
@@ -776,7 +771,7 @@ namespace F3507gAPI
                 NetworkStatus status = new NetworkStatus {
                     hasService = false
                 };
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 Log.API("   GetNetWorkCode error: " + err);
                 Log.API("   NetWorkCode: " + status.networkCode);
                 Log.API("   OperatorName: " + status.OperatorName);
@@ -806,11 +801,10 @@ namespace F3507gAPI
             Log.API("GetOperatorDisplayString()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string operatorDisplayString = "";
-            operatorDisplayString = this.theDevice.GetOperatorDisplayString(ref err);
+            string operatorDisplayString = this.theDevice.GetOperatorDisplayString(ref err);
             Log.API("   GetOperatorDisplayString error: " + err);
             Log.API("   OperatorDisplayString: " + operatorDisplayString);
             return operatorDisplayString;
@@ -821,7 +815,7 @@ namespace F3507gAPI
             Log.API("GetRssiBar()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
             int RssiBar = this.theDevice.GetRssiBar(ref err);
@@ -835,7 +829,7 @@ namespace F3507gAPI
             Log.API("getFirmwareBuildDate()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
             return this.theDevice.GetFirmwareBuildDate(ref err);
@@ -846,7 +840,7 @@ namespace F3507gAPI
             Log.API("GethardwareVersion()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
             return this.theDevice.GetHardwareVersion(ref err);
@@ -857,7 +851,7 @@ namespace F3507gAPI
             Log.API("GetDriverVersion()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
             return this.theDevice.GetDriverVersion(ref err);
@@ -868,7 +862,7 @@ namespace F3507gAPI
             Log.API("GetFirmwareversion()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
             return this.theDevice.GetFirmwareVersion(ref err);
@@ -879,11 +873,10 @@ namespace F3507gAPI
             Log.API("GetCellID()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
-            string cellId = "";
-            cellId = this.theDevice.GetCellID(ref err);
+            string cellId = this.theDevice.GetCellID(ref err);
             Log.API("   GetCellId error: " + err);
             Log.API("   CellId: " + cellId);
             return cellId;
@@ -894,7 +887,7 @@ namespace F3507gAPI
             Log.API("GetRadioMode()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return RadioMode.ThreeG;
             }
             RadioMode radiomode = this.theDevice.GetRadioMode(ref err);
@@ -908,7 +901,7 @@ namespace F3507gAPI
             Log.API("SetRadioMode(" + rat + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetRadioMode(rat);
         }
@@ -918,7 +911,7 @@ namespace F3507gAPI
             Log.API("getPLMNSelection()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int netVariant = this.theDevice.GetPLMNSelection();
             Log.API("   PLMNSelection: " + netVariant);
@@ -930,7 +923,7 @@ namespace F3507gAPI
             Log.API("getPLMNSelectionMode()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
             int mode = this.theDevice.GetPLMNSelectionMode(ref err);
@@ -944,7 +937,7 @@ namespace F3507gAPI
             Log.API("SetPLMNSelectionMode(" + mode + "," + data.networkCode + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetPLMNSelectionMode(mode, data);
         }
@@ -954,7 +947,7 @@ namespace F3507gAPI
             Log.API("SetSIMLock(" + enableLock + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.SetSIMLock(enableLock, pin);
             Log.API("   SetSIMLock: " + err);
@@ -966,7 +959,7 @@ namespace F3507gAPI
             Log.API("GetSIMLock()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return true;
             }
             bool SIMLock = this.theDevice.GetSIMLock(ref err);
@@ -980,7 +973,7 @@ namespace F3507gAPI
             Log.API("GetSIMLockState()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return LockType.Unknown;
             }
             LockType SIMLockState = this.theDevice.GetSIMLockState(ref err);
@@ -994,7 +987,7 @@ namespace F3507gAPI
             Log.API("SetSIMPassword()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetSIMPassword(oldPIN, newPin);
         }
@@ -1004,7 +997,7 @@ namespace F3507gAPI
             Log.API("SIMVerify(mode: " + mode + "pin: ****" + "puk: ****)");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SIMVerify(mode, pin, puk);
         }
@@ -1014,7 +1007,7 @@ namespace F3507gAPI
             Log.API("GetDataCounters()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return new DataCount();
             }
             DataCount dc = this.theDevice.GetDataCounters(ref err);
@@ -1029,7 +1022,7 @@ namespace F3507gAPI
             Log.API("Connect()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.Connect(type);
         }
@@ -1039,7 +1032,7 @@ namespace F3507gAPI
             Log.API("Disconnect()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.Disconnect();
         }
@@ -1049,7 +1042,7 @@ namespace F3507gAPI
             Log.API("SetupRasParameters()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.SetUpRas();
         }
@@ -1059,7 +1052,7 @@ namespace F3507gAPI
             Log.API("StartNotify()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             if (!this.toBeNotified.Contains(e))
             {
@@ -1074,7 +1067,7 @@ namespace F3507gAPI
             Log.API("StopNotify()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             if (this.toBeNotified.Contains(e))
             {
@@ -1088,7 +1081,7 @@ namespace F3507gAPI
             Log.API("GetCurrentProfile()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return new CurrentProfile();
             }
             CurrentProfile profile = this.theDevice.GetCurrentProfile(ref err);
@@ -1105,7 +1098,7 @@ namespace F3507gAPI
             Log.API("GetProfileList()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return null;
             }
             ArrayList profileList = this.theDevice.GetProfileList(ref err);
@@ -1134,7 +1127,7 @@ namespace F3507gAPI
             Log.API("   Profile use password for authentication: " + newProfile.askForPwd);
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 0;
             }
             int Id = this.theDevice.AddProfile(newProfile, ref err);
@@ -1148,7 +1141,7 @@ namespace F3507gAPI
             Log.API("DeleteProfile(" + id + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.DeleteProfile(id);
         }
@@ -1162,7 +1155,7 @@ namespace F3507gAPI
             Log.API("   APN: " + modifiedProfile.apn);
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.ModifyProfile(modifiedProfile);
             Log.API("   ModifyProfile: " + err);
@@ -1174,7 +1167,7 @@ namespace F3507gAPI
             Log.API("SetCurrentProfile(" + id + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.SetCurrentProfile(id);
             Log.API("   SetCurrentProfile: " + err);
@@ -1186,7 +1179,7 @@ namespace F3507gAPI
             Log.API("GetGPSComPort()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return -1;
             }
             int port = this.theDevice.GetGPSComPort(ref err);
@@ -1200,7 +1193,7 @@ namespace F3507gAPI
             Log.API("EnableGPS(mode: " + mode + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.EnableGPS(mode, fixInterval);
             Log.API("   EnableGPS: " + err);
@@ -1212,7 +1205,7 @@ namespace F3507gAPI
             Log.API("DisableGPS()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.DisableGPS();
             Log.API("   DisableGPS: " + err);
@@ -1224,7 +1217,7 @@ namespace F3507gAPI
             Log.API("SetGPSMode(" + mode + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.SetGPSMode(mode);
             Log.API("   SetGPSMode: " + err);
@@ -1236,7 +1229,7 @@ namespace F3507gAPI
             Log.API("GetGPSMode()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return GPSMode.Disabled;
             }
             GPSMode mode = this.theDevice.GetGPSMode(ref err);
@@ -1250,7 +1243,7 @@ namespace F3507gAPI
             Log.API("SetGPSFixInterval(" + fixInterval + ")");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             int err = this.theDevice.SetGPSFixInterval(fixInterval);
             Log.API("   SetGPSFixInterval: " + err);
@@ -1262,7 +1255,7 @@ namespace F3507gAPI
             Log.API("GetGPSFixInterval()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return 1;
             }
             int Interval = this.theDevice.GetGPSFixInterval(ref err);
@@ -1276,7 +1269,7 @@ namespace F3507gAPI
             Log.API("GetErrorMessage()");
             if (!this.isOpen)
             {
-                err = 0x3eb;
+                err = (int)Errors.API_NOT_OPEN;
                 return "";
             }
             return this.theDevice.GetErrorMessage(error, ref err);
@@ -1287,7 +1280,7 @@ namespace F3507gAPI
             Log.API("LaunchSMSUtility()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.LaunchSMSUtility();
         }
@@ -1297,7 +1290,7 @@ namespace F3507gAPI
             Log.API("CloseSMSUtility()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.CloseSMSUtility();
         }
@@ -1307,7 +1300,7 @@ namespace F3507gAPI
             Log.API("Reset()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             bool createdNew;
             this.resetMutex = new Mutex(true, "++CalvalinDeviceReset", out createdNew);
@@ -1315,13 +1308,13 @@ namespace F3507gAPI
             {
                 this.resetMutex.Close();
                 this.resetMutex = null;
-                return 0x3f3;
+                return (int)Errors.UNKNOWN;
             }
             this.activeReset = true;
             this.isOpen = false;
             int err = this.theDevice.Reset();
             this.theDevice.Close(true);
-            Thread.Sleep(0x1770);
+            Thread.Sleep(6000);
             this.theDevice = Core_CalvalinWirelessDevice.GetCalvalinDevice(ref this.instanceId);
             if (this.theDevice != null)
             {
@@ -1398,7 +1391,7 @@ namespace F3507gAPI
             }
             else
             {
-                err = 0x3f3;
+                err = (int)Errors.UNKNOWN;
             }
             this.resetMutex.ReleaseMutex();
             this.resetMutex.Close();
@@ -1411,7 +1404,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_DeviceInsertedEvent += handler;
             return 0;
@@ -1421,7 +1414,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_DeviceCommunicatingEvent += handler;
             return 0;
@@ -1431,7 +1424,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_RadioEvent += handler;
             return 0;
@@ -1441,7 +1434,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_ConnectionStatusEvent += handler;
             return 0;
@@ -1451,7 +1444,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_ConnectionStatisticsEvent += handler;
             return 0;
@@ -1461,7 +1454,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SignalStrengthEvent += handler;
             return 0;
@@ -1471,7 +1464,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_NetworkStatusEvent += handler;
             return 0;
@@ -1481,7 +1474,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMLockStatusEvent += handler;
             return 0;
@@ -1491,7 +1484,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMUnlockStatusEvent += handler;
             return 0;
@@ -1501,7 +1494,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMUnlockRetryEvent += handler;
             return 0;
@@ -1511,7 +1504,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_FacilityLockEvent += handler;
             return 0;
@@ -1521,7 +1514,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_PLMNsIdentifiedEvent += handler;
             return 0;
@@ -1531,7 +1524,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_PLMNSelectionModeEvent += handler;
             return 0;
@@ -1541,7 +1534,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSDeviceFoundEvent += handler;
             return 0;
@@ -1551,7 +1544,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSStatusEvent += handler;
             return 0;
@@ -1561,7 +1554,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSModeChangedEvent += handler;
             return 0;
@@ -1571,7 +1564,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SMSNotificationEvent += handler;
             return 0;
@@ -1581,7 +1574,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_DeviceInsertedEvent -= handler;
             return 0;
@@ -1591,7 +1584,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_DeviceCommunicatingEvent -= handler;
             return 0;
@@ -1601,7 +1594,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_RadioEvent -= handler;
             return 0;
@@ -1611,7 +1604,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_ConnectionStatusEvent -= handler;
             return 0;
@@ -1621,7 +1614,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_ConnectionStatisticsEvent -= handler;
             return 0;
@@ -1631,7 +1624,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SignalStrengthEvent -= handler;
             return 0;
@@ -1641,7 +1634,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_NetworkStatusEvent -= handler;
             return 0;
@@ -1651,7 +1644,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMLockStatusEvent -= handler;
             return 0;
@@ -1661,7 +1654,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMUnlockStatusEvent -= handler;
             return 0;
@@ -1671,7 +1664,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SIMUnlockRetryEvent -= handler;
             return 0;
@@ -1681,7 +1674,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_FacilityLockEvent -= handler;
             return 0;
@@ -1691,7 +1684,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_PLMNsIdentifiedEvent -= handler;
             return 0;
@@ -1701,7 +1694,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_PLMNSelectionModeEvent -= handler;
             return 0;
@@ -1711,7 +1704,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSDeviceFoundEvent -= handler;
             return 0;
@@ -1721,7 +1714,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSStatusEvent -= handler;
             return 0;
@@ -1731,7 +1724,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_GPSModeChangedEvent -= handler;
             return 0;
@@ -1741,7 +1734,7 @@ namespace F3507gAPI
         {
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             this.m_SMSNotificationEvent -= handler;
             return 0;
@@ -1752,7 +1745,7 @@ namespace F3507gAPI
             Log.API("DisableLogging()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.DisableLogging();
         }
@@ -1762,7 +1755,7 @@ namespace F3507gAPI
             Log.API("EnableLogging()");
             if (!this.isOpen)
             {
-                return 0x3eb;
+                return (int)Errors.API_NOT_OPEN;
             }
             return this.theDevice.EnableLogging();
         }
@@ -1771,7 +1764,7 @@ namespace F3507gAPI
         {
             if (!Semc.MobileComputing.Pcsw.Card.Log.TheLog().SaveLog(fileName))
             {
-                return 0x3f3;
+                return (int)Errors.UNKNOWN;
             }
             return 0;
         }
