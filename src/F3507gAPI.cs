@@ -59,13 +59,13 @@ namespace F3507gAPI
         switch(err)
         {
           default:
-            myErrorCode = 1011;
+            myErrorCode = (int)Errors.UNKNOWN;
             break;
         }
       }
       else
       {
-        myErrorCode = 1011;
+        myErrorCode = (int)Errors.UNKNOWN;
       }
     }
 
@@ -158,25 +158,25 @@ namespace F3507gAPI
         switch(err)
         {
           case 3: // Operation not allowed
-            myErrorCode = 1002;
+            myErrorCode = (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
             break;
           case 16: // Incorrect password
-            myErrorCode = 1209;
+            myErrorCode = (int)Errors.INCORRECT_PASSWORD;
             break;
           case 257:
-            myErrorCode = 1011;
+            myErrorCode = (int)Errors.UNKNOWN;
             break;
           case 258:
-            myErrorCode = 1010;
+            myErrorCode = (int)Errors.INVALID_PARAMETER;
             break;
           default:
-            myErrorCode = 1011;
+            myErrorCode = (int)Errors.UNKNOWN;
             break;
         }
       }
       else
       {
-        myErrorCode = 1011;
+        myErrorCode = (int)Errors.UNKNOWN;
       }
     }
 
@@ -217,20 +217,20 @@ namespace F3507gAPI
             myDevice.CardCore.Hardware.FacilityLockData.ErrorCode);
           switch(myDevice.CardCore.Hardware.FacilityLockData.ErrorCode)
           {
-            case 12:	// facility not supported
-              myErrorCode = 1208;
+            case 12:	// SIM PUK required
+              myErrorCode = (int)Errors.SIM_PUK_REQUIRED;
               break;
             case 16:	// Password missmatch
-              myErrorCode = 1209;
+              myErrorCode = (int)Errors.INCORRECT_PASSWORD;
               break;
             default:
-              myErrorCode = 1011;
+              myErrorCode = (int)Errors.UNKNOWN;
               break;
           }
         }
         else
         {
-          myErrorCode = 1011;
+          myErrorCode = (int)Errors.UNKNOWN;
         }
       }
       mySIMLockEnabled = myDevice.CardCore.Hardware.FacilityLockData.IsActiveSC;
@@ -280,7 +280,7 @@ namespace F3507gAPI
 
       if(myDevice.CardCore.Hardware.Radio.W_DisableIsBlocking)
       {
-        myErrorCode = 1604;
+        myErrorCode = (int)Errors.W_DISABLE_ACTIVE;
       }
       else
       {
@@ -354,7 +354,7 @@ namespace F3507gAPI
         switch(err)
         {
           default:
-            myErrorCode = 1011;
+            myErrorCode = (int)Errors.UNKNOWN;
             break;
         }
       }
@@ -544,7 +544,7 @@ namespace F3507gAPI
       myFixInterval = myDevice.CardCore.GPS.GPSControl.FixInterval;
       if(myDevice.CardCore.GPS.GPSControl.CMEErrorCode != 0)
       {
-        myErrorCode = 1011;
+        myErrorCode = (int)Errors.UNKNOWN;
       }
       else
       {
@@ -630,7 +630,7 @@ namespace F3507gAPI
       }
       else if(myDevice.CardCore.Network.PLMN.LatestATCmdresult == ATCmdResult.Canceled_Cmd)
       {
-        myErrorCode = 1006;
+        myErrorCode = (int)Errors.TIMEOUT;
       }
       else if(myDevice.CardCore.Network.PLMN.LatestATCmdresult == ATCmdResult.Error_CME)
       {
@@ -640,13 +640,13 @@ namespace F3507gAPI
         switch(errCode)
         {
           default:
-            myErrorCode = 1011;
+            myErrorCode = (int)Errors.UNKNOWN;
             break;
         }
       }
       else
       {
-        myErrorCode = 1011;
+        myErrorCode = (int)Errors.UNKNOWN;
       }
     }
 
@@ -676,13 +676,13 @@ namespace F3507gAPI
       switch(myDevice.CardCore.Network.PLMNSelection.LatestATCmdresult)
       {
         case ATCmdResult.Timeout_Cmd:
-          myErrorCode = 1002;
+          myErrorCode = (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
           break;
         case ATCmdResult.Success:
           myErrorCode = 0;
           break;
         case ATCmdResult.Canceled_Cmd:
-          myErrorCode = 1006;
+          myErrorCode = (int)Errors.TIMEOUT;
           break;
         case ATCmdResult.Error_CME:
           Log.API("PLMNSelectionModeEventArgs Error! Error code = "
@@ -692,26 +692,26 @@ namespace F3507gAPI
             case 4: // 2G/3G-operation not supported
               if(!myDevice.CardCore.Hardware.Radio.IsOn)
               {
-                myErrorCode = 1600;
+                myErrorCode = (int)Errors.RADIO_OFF;
               }
               else
               {
-                myErrorCode = 1009;
+                myErrorCode = (int)Errors.OPERATION_NOT_SUPPORTED;
               }
               break;
-            case 25: // SIM lock restricted
-              myErrorCode = 1008;
+            case 25: // invalid characters in text string
+              myErrorCode = (int)Errors.INVALID_CHARACTERS_IN_TEXT_STRING;
               break;
-            case 30: // NW to busy
-              myErrorCode = 1400;
+            case 30: // no network service
+              myErrorCode = (int)Errors.NO_NETWORK_SERVICE;
               break;
             default:
-              myErrorCode = 1011;
+              myErrorCode = (int)Errors.UNKNOWN;
               break;
           }
           break;
         default:
-          myErrorCode = 1011;
+          myErrorCode = (int)Errors.UNKNOWN;
           break;
       }
       mySelectionMode = myDevice.CardCore.Network.PLMNSelection.Mode;
