@@ -105,50 +105,7 @@ namespace F3507gAPI
         GPS_RECEIVER_OFF                           = 1802, ///< Can't get or set GPSMode when GPS reciver is OFF
         GPS_MODE_ALREADY_SET                       = 1803, ///< New GPS Mode is already in use
         GPS_FIX_INTERVAL_ALREADY_SET               = 1804, ///< New GPS Fix interval is already in use
-        GPS_ALREADY_ENABLED                        = 1805, ///< Trying to enable GPS when it's already enabled
-
-        // The same codes under the names Core_CalvalinWirelessDevice uses
-        EW_NO_ERROR                                = NO_ERROR,
-        EW_MAIN_RETRY_SOON                         = NO_VALID_DATA,
-        EW_MAIN_POLLING_OFF                        = OPERATION_NOT_ALLOWED_IN_CURRENT_STATE,
-        EW_MAIN_DEVICE_NOT_READY                   = API_NOT_READY_FOR_OPERATION,
-        EW_GPS_NO_SERVICE_AVAILABLE                = FUNCTION_NOT_SUPPORTED,
-        EW_MAIN_INVALID_CONNECT                    = OPERATION_NOT_SUPPORTED,
-        EW_MAIN_PARAM_INVALID                      = INVALID_PARAMETER,
-        EW_GPS_ON_FAILED                           = UNKNOWN,
-        EW_MAIN_DEVICE_MISSING                     = NO_DEVICE,
-        EW_MAIN_DEVICE_BUSY                        = NO_DEVICE_ACCESS,
-        EW_MAIN_SIM_NOT_LOCKED                     = SIM_ALREADY_UNLOCKED,
-        EW_MAIN_INVALID_PIN                        = NOT_VALID_PIN_CODE,
-        EW_MAIN_SIM_LOCK                           = SIM_LOCKED,
-        EW_MAIN_ALREADY_ENABLED                    = SIM_LOCK_ALREADY_ENABLED,
-        EW_MAIN_ALREADY_DISABLED                   = SIM_LOCK_ALREADY_DISABLED,
-        EW_MAIN_NO_SIM                             = SIM_NOT_INSERTED,
-        EW_MAIN_NEEDS_PIN                          = SIM_PIN_REQUIRED,
-        EW_MAIN_NEEDS_PUK                          = SIM_PUK_REQUIRED,
-        EW_MAIN_NO_PROFILE                         = NO_ACTIVE_PROFILE,
-        EW_MAIN_MISSING_ID                         = NO_PROFILE_MATCHING_ID,
-        EW_MAIN_PROFILE_FULL                       = PROFILE_NOT_SAVED,
-        EW_MAIN_SYSTEM_PROFILE                     = CANNOT_DELETE_STANDARD_PROFILES,
-        EW_MAIN_PROFILE_INVALID                    = NOT_VALID_PROFILE,
-        EW_MAIN_ALREADY_ADDED                      = PROFILE_ALREADY_EXISTS,
-        EW_MAIN_SYSTEM_PROFILE_MODIFY              = CANNOT_MODIFY_STANDARD_PROFILES,
-        EW_MAIN_NO_SERVICE                         = NO_NETWORK_SERVICE,
-        EW_MAIN_DISCONNECTED                       = NOT_CONNECTED,
-        EW_MAIN_CONNECT_NOT_READY                  = NOT_READY_TO_CONNECT,
-        EW_MAIN_ALREADY_CONNECTED                  = ALREADY_CONNECTED,
-        EW_MAIN_RSSI_DISABLED                      = RADIO_OFF,
-        EW_MAIN_NO_CHANGE                          = RADIO_ALREADY_ON,
-        EW_MAIN_RADIO_ALREADY_OFF                  = RADIO_ALREADY_OFF,
-        EW_MAIN_MODE_ALREADY_SET                   = RADIOMODE_ALREADY_SET,
-        EW_MAIN_UICC_OFF_REQUIRED                  = W_DISABLE_ACTIVE,
-        EW_SMS_ALREADY_ACTIVE                      = SMS_APP_ALREADY_STARTED,
-        EW_GPS_NO_DEVICE_FOUND                     = NO_GPS_RECEIVER,
-        EW_GPS_ENABLE_TO_DISABLE                   = GPS_RECEIVER_ALREADY_OFF,
-        EW_GPS_ON_TO_MODE                          = GPS_RECEIVER_OFF,
-        EW_GPS_ALREADY_ACTIVE                      = GPS_MODE_ALREADY_SET,
-        EW_GPS_ALREADY_INTERVAL                    = GPS_FIX_INTERVAL_ALREADY_SET,
-        EW_GPS_ACTIVATE_ERROR                      = GPS_ALREADY_ENABLED
+        GPS_ALREADY_ENABLED                        = 1805  ///< Trying to enable GPS when it's already enabled
     }
 
     /// <summary>

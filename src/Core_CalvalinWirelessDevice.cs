@@ -338,8 +338,8 @@ namespace F3507gAPI
 
         /// <summary>
         /// Returns the module serial number from the hardware information. This is the guard
-        /// pattern used throughout: Starting or NoDevice gives DEVICE_MISSING, Communicating gives
-        /// DEVICE_BUSY, and both return an empty string. Any other state reads cached card data.
+        /// pattern used throughout: Starting or NoDevice gives NO_DEVICE, Communicating gives
+        /// NO_DEVICE_ACCESS, and both return an empty string. Any other state reads cached card data.
         /// </summary>
         internal string GetIMEI(ref int err)
         {         
@@ -347,22 +347,22 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     // IsValid is false until the card has read this block from the module; the
-                    // caller gets RETRY_SOON with an empty string and is expected to ask again.
+                    // caller gets NO_VALID_DATA with an empty string and is expected to ask again.
                     if (myCard.Hardware.Information.IsValid)
                     {
                         return myCard.Hardware.Information.SerialNumber;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -370,8 +370,8 @@ namespace F3507gAPI
 
         /// <summary>
         /// Returns the SIM's IMSI. Unlike the hardware getters, it also refuses while the state is
-        /// Initializing, NoSim or SimLocked, reporting NO_SIM, because SIM data cannot be read in
-        /// those states.
+        /// Initializing, NoSim or SimLocked, reporting SIM_NOT_INSERTED, because SIM data cannot be
+        /// read in those states.
         /// </summary>
         internal string GetIMSI(ref int err)
         {           
@@ -379,25 +379,25 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 case RadioState.Initializing:
                 case RadioState.NoSim:
                 case RadioState.SimLocked:
-                    err = (int)Errors.EW_MAIN_NO_SIM;
+                    err = (int)Errors.SIM_NOT_INSERTED;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Subscriber.Sim.IsValid)
                     {
                         return myCard.Subscriber.Sim.Imsi;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -413,25 +413,25 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 case RadioState.Initializing:
                 case RadioState.NoSim:
                 case RadioState.SimLocked:
-                    err = (int)Errors.EW_MAIN_NO_SIM;
+                    err = (int)Errors.SIM_NOT_INSERTED;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Subscriber.Network.IsValid)
                     {
                         return myCard.Subscriber.Network.ICCID;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -447,25 +447,25 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return 0;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return 0;
                 case RadioState.Initializing:
                 case RadioState.NoSim:
                 case RadioState.SimLocked:
-                    err = (int)Errors.EW_MAIN_NO_SIM;
+                    err = (int)Errors.SIM_NOT_INSERTED;
                     return 0;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Subscriber.Sim.IsValid)
                     {
                         return myCard.Subscriber.Sim.MobileCountryCode;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return 0;
                     }
             }
@@ -474,7 +474,7 @@ namespace F3507gAPI
         /// <summary>
         /// Returns the mobile network code, choosing its digit count from the SIM data. The length
         /// from MncLengthEfad wins when it is known; otherwise MncLengthOperator decides. If
-        /// neither gives two or three digits, the code is treated as not yet known and RETRY_SOON
+        /// neither gives two or three digits, the code is treated as not yet known and NO_VALID_DATA
         /// is reported.
         /// </summary>
         internal int GetMNC(ref int err)
@@ -483,18 +483,18 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return 0;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return 0;
                 case RadioState.Initializing:
                 case RadioState.NoSim:
                 case RadioState.SimLocked:
-                    err = (int)Errors.EW_MAIN_NO_SIM;
+                    err = (int)Errors.SIM_NOT_INSERTED;
                     return 0;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Subscriber.Sim.IsValid)
                     {
                         // Example: when MncLengthEfad says TwoDigits, the two-digit code is
@@ -518,13 +518,13 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return 0;
                         }
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return 0;
                     }
             }
@@ -532,7 +532,7 @@ namespace F3507gAPI
 
         /// <summary>
         /// The returned value is taken from Subscriber.Network.VoicemailNumber. An empty value is
-        /// still returned, but err is set to RETRY_SOON, so callers cannot tell an unread value
+        /// still returned, but err is set to NO_VALID_DATA, so callers cannot tell an unread value
         /// from an empty one except through err.
         /// </summary>
         internal string GetMSISDN(ref int err)
@@ -541,24 +541,24 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Subscriber.Network.IsValid)
                     {
                         string msisdn = myCard.Subscriber.Network.VoicemailNumber;
                         if (msisdn.Equals("")){
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                         }
                         return msisdn;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -577,9 +577,9 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                                 
                 default:
                     int funcLevel;
@@ -602,16 +602,16 @@ namespace F3507gAPI
                                 break;
                         }
                         // A blocking W_Disable state refuses the request before anything else. A
-                        // radio already on at the same function level returns NO_CHANGE, which
-                        // SetRadioMode turns into MODE_ALREADY_SET.
+                        // radio already on at the same function level returns RADIO_ALREADY_ON, which
+                        // SetRadioMode turns into RADIOMODE_ALREADY_SET.
                         if (myCard.Hardware.Radio.W_DisableIsBlocking)
                         {
-                            return (int)Errors.EW_MAIN_UICC_OFF_REQUIRED;
+                            return (int)Errors.W_DISABLE_ACTIVE;
                         }
                         else if (myCard.Hardware.Radio.IsOn &&
                             funcLevel == myCard.Hardware.Radio.FunctionLevel)    //No change needed
                         {
-                            return (int)Errors.EW_MAIN_NO_CHANGE;
+                            return (int)Errors.RADIO_ALREADY_ON;
                         }
                         else
                         {
@@ -626,7 +626,7 @@ namespace F3507gAPI
                         // code, not as success.
                         if (!myCard.Hardware.Radio.IsOn)
                         {
-                            return (int)Errors.EW_MAIN_RADIO_ALREADY_OFF;
+                            return (int)Errors.RADIO_ALREADY_OFF;
                         }
                         // An active or connecting session is disconnected before the radio is
                         // disabled, then polled until disconnected or until the timeout below.
@@ -654,11 +654,11 @@ namespace F3507gAPI
 
             // Reached only after the radio was enabled or disabled above; every refusal has
             // already returned its own code.
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
-        /// Reports whether the radio is on; false with RETRY_SOON means the radio block has not
+        /// Reports whether the radio is on; false with NO_VALID_DATA means the radio block has not
         /// been read yet, not that the radio is off.
         /// </summary>
         internal bool GetRadioState(ref int err)
@@ -667,20 +667,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:                    
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return false;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return false;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Radio.IsValid)
                     {
                         return myCard.Hardware.Radio.IsOn;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return false;
                     }                   
             }
@@ -696,20 +696,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Information.IsValid)
                     {
                         return myCard.Hardware.Information.Model;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -734,14 +734,14 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return networkData;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return networkData;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
-                    // hasService is copied before the validity check, so a RETRY_SOON result can
+                    err = (int)Errors.NO_ERROR;
+                    // hasService is copied before the validity check, so a NO_VALID_DATA result can
                     // still carry hasService true while the other fields keep their defaults.
                     networkData.hasService = myCard.Network.Service.HasService;
                     if (networkData.hasService)
@@ -750,7 +750,7 @@ namespace F3507gAPI
                         // function returns early with only hasService filled in.
                         if (!myCard.Network.Service.IsValid)
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return networkData;
                         }
                         networkData.service = myCard.Network.Service.ServiceType;
@@ -769,7 +769,7 @@ namespace F3507gAPI
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_NO_SERVICE;
+                        err = (int)Errors.NO_NETWORK_SERVICE;
                     }
                     return networkData;
             }
@@ -779,8 +779,8 @@ namespace F3507gAPI
         /// <summary>
         /// Builds the operator name to display by combining the network operator names with the
         /// SIM's service provider name. The SIM display-condition bits decide whether both appear.
-        /// Without service it returns an empty string with NO_SERVICE; when both operator names are
-        /// empty it returns an empty string with no error.
+        /// Without service it returns an empty string with NO_NETWORK_SERVICE; when both operator
+        /// names are empty it returns an empty string with no error.
         /// </summary>
         public string GetOperatorDisplayString(ref int err)
         {
@@ -788,19 +788,19 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
 
                     // Without service there is no operator to name, so the function returns before
                     // any SIM or network name is read.
                     if (myCard.Network.Service.HasService == false)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SERVICE;
+                        err = (int)Errors.NO_NETWORK_SERVICE;
                         return "";
                     }
 
@@ -896,9 +896,9 @@ namespace F3507gAPI
         }
 
         /// <summary>
-        /// Returns the signal strength in bars. Without service it reports NO_SERVICE and 0 bars;
-        /// with service but no valid reading yet it reports RETRY_SOON; in both cases the value is
-        /// 0, just as for a real zero-bar reading.
+        /// Returns the signal strength in bars. Without service it reports NO_NETWORK_SERVICE and 0
+        /// bars; with service but no valid reading yet it reports NO_VALID_DATA; in both cases the
+        /// value is 0, just as for a real zero-bar reading.
         /// </summary>
         internal int GetRssiBar(ref int err)
         {            
@@ -906,16 +906,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return 0;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return 0;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Network.Service.HasService == false)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SERVICE;
+                        err = (int)Errors.NO_NETWORK_SERVICE;
                         return 0;
                     }
                     else
@@ -926,7 +926,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return 0;
                         }
                     }
@@ -943,20 +943,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Information.IsValid)
                     {
                         return myCard.Hardware.Information.FwBuildDate;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
 
@@ -973,20 +973,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Information.IsValid)
                     {
                         return myCard.Hardware.Information.HardwareVersion;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -1002,20 +1002,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Startup.Communicating.IsValid)
                     {
                         return myCard.Startup.Communicating.DriverVersion;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -1030,20 +1030,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Information.IsValid)
                     {
                         return myCard.Hardware.Information.Version;
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return "";
                     }
             }
@@ -1059,16 +1059,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return "";
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return "";
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Network.Service.HasService == false)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SERVICE;
+                        err = (int)Errors.NO_NETWORK_SERVICE;
                         return "";
                     }
                     else
@@ -1079,7 +1079,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return "";
                         }
                     }
@@ -1097,16 +1097,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return RadioMode.ThreeGPreferred;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return RadioMode.ThreeGPreferred;                   
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Radio.IsValid)
                     {
-                        // Any other level is reported as RSSI_DISABLED; a radio that is switched
+                        // Any other level is reported as RADIO_OFF; a radio that is switched
                         // off is expected to show a level outside these three.
                         switch (myCard.Hardware.Radio.FunctionLevel)
                         {
@@ -1117,13 +1117,13 @@ namespace F3507gAPI
                             case 6:
                                 return RadioMode.ThreeG;
                             default:
-                                err = (int)Errors.EW_MAIN_RSSI_DISABLED;
+                                err = (int)Errors.RADIO_OFF;
                                 return RadioMode.ThreeGPreferred;
                         }
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return RadioMode.ThreeGPreferred;
                     }
             }            
@@ -1139,20 +1139,20 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:                    
                     // With the radio off the call is refused rather than turning the radio on in
                     // the new mode.
                     if (myCard.Hardware.Radio.IsOn)
                     {
                         // All of SetRadioState's checks and codes pass through unchanged, except
-                        // NO_CHANGE, which is renamed MODE_ALREADY_SET for this caller.
+                        // RADIO_ALREADY_ON, which is renamed RADIOMODE_ALREADY_SET for this caller.
                         int ret = SetRadioState(true, radioMode);                        
-                        if (ret == (int)Errors.EW_MAIN_NO_CHANGE)
+                        if (ret == (int)Errors.RADIO_ALREADY_ON)
                         {
-                            return (int)Errors.EW_MAIN_MODE_ALREADY_SET;
+                            return (int)Errors.RADIOMODE_ALREADY_SET;
                         }
                         else
                         {
@@ -1161,7 +1161,7 @@ namespace F3507gAPI
                     }
                     else
                     {
-                        return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        return (int)Errors.RADIO_OFF;
                     }
             }
         }
@@ -1180,13 +1180,13 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 // With the radio off the state machine reports RadioOff, which gets the same code
                 // as a radio found off below.
                 case RadioState.RadioOff:
-                    return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                    return (int)Errors.RADIO_OFF;
                 // These three states fall through to the search; every other state is refused in
                 // the default branch.
                 case RadioState.NoService:
@@ -1195,23 +1195,24 @@ namespace F3507gAPI
                     break;
                 default:
                     // The refusal code explains why searching is not possible: no usable SIM, a
-                    // SIM lock still pending, the radio off, or otherwise the generic POLLING_OFF
-                    // for states such as connecting or connected.
+                    // SIM lock still pending, the radio off, or otherwise the generic
+                    // OPERATION_NOT_ALLOWED_IN_CURRENT_STATE for states such as connecting or
+                    // connected.
                     if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.SimOutOfUse)
                     {
-                        return (int)Errors.EW_MAIN_NO_SIM;
+                        return (int)Errors.SIM_NOT_INSERTED;
                     }
                     else if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        return (int)Errors.EW_MAIN_SIM_LOCK;
+                        return (int)Errors.SIM_LOCKED;
                     }
                     else if (myCard.Hardware.Radio.IsOn == false)
                     {
-                        return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        return (int)Errors.RADIO_OFF;
                     }
                     else
                     {
-                        return (int)Errors.EW_MAIN_POLLING_OFF;
+                        return (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
                     }
             }
 
@@ -1219,7 +1220,7 @@ namespace F3507gAPI
             // state machine reports one of them.
             if (myCard.Hardware.Radio.IsOn == false)
             {
-                return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                return (int)Errors.RADIO_OFF;
             }
 
             myCard.Network.GetPLMNList();   //The Plmn list is retrieved with series of 3 events
@@ -1237,29 +1238,29 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return -1;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return -1;
                 case RadioState.RadioOff:
-                    err = (int)Errors.EW_MAIN_RSSI_DISABLED;
+                    err = (int)Errors.RADIO_OFF;
                     return -1;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.SimOutOfUse)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SIM;
+                        err = (int)Errors.SIM_NOT_INSERTED;
                         return -1;
                     }
                     else if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        err = (int)Errors.EW_MAIN_SIM_LOCK;
+                        err = (int)Errors.SIM_LOCKED;
                         return -1;
                     }
                     else if (myCard.Hardware.Radio.IsOn == false)
                     {
-                        err = (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        err = (int)Errors.RADIO_OFF;
                         return -1;
                     }
                     else
@@ -1270,7 +1271,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return -1;
                         }
                     }
@@ -1288,51 +1289,51 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 case RadioState.RadioOff:
-                    return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                    return (int)Errors.RADIO_OFF;
                 // The case labels after default still match their states first; default only
                 // handles states not listed anywhere in this switch.
                 default:
                     if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.SimOutOfUse)
                     {
-                        return (int)Errors.EW_MAIN_NO_SIM;
+                        return (int)Errors.SIM_NOT_INSERTED;
                     }
                     else if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        return (int)Errors.EW_MAIN_SIM_LOCK;
+                        return (int)Errors.SIM_LOCKED;
                     }
                     else if (myCard.Hardware.Radio.IsOn == false)
                     {
-                        return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        return (int)Errors.RADIO_OFF;
                     }
                     else
                     {
                         // Logged so that a refusal in an otherwise usable state can be traced to
                         // the state it occurred in.
                         Log.API("API in state " + myGsmStateMachine.State + ". Set PLMS Selection mode is not allowed");
-                        return (int)Errors.EW_MAIN_POLLING_OFF;
+                        return (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
                     }
                 case RadioState.NoService:
                 case RadioState.NoProfile:
                 case RadioState.Idle:
                     // The allowed states still need the radio on, a rat of 0 or 1, and no data
-                    // session; any other rat value is PARAM_INVALID.
+                    // session; any other rat value is INVALID_PARAMETER.
                     if (myCard.Hardware.Radio.IsOn == false)
                     {
-                        return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        return (int)Errors.RADIO_OFF;
                     }
                     else if (data.rat > 1 || 
                         data.rat < 0)
                     {
-                        return (int)Errors.EW_MAIN_PARAM_INVALID;
+                        return (int)Errors.INVALID_PARAMETER;
                     }
                     else if (myCard.Connection.Status.IsConnected)
                     {
                         Log.API("Connected! Set PLMS Selection mode is not allowed");
-                        return (int)Errors.EW_MAIN_POLLING_OFF;
+                        return (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
                     }
                     else
                     {
@@ -1352,15 +1353,15 @@ namespace F3507gAPI
                         // The change is only requested here; its outcome is reported later through
                         // the selection-mode callback, not through this return value.
                         myCard.Network.SetPLMNSelectionMode(mode, data.networkCode, accessTechnology);
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
             }
         }
 
         /// <summary>
         /// Turns the SIM PIN lock on or off with the given PIN. Refuses when there is no usable SIM
-        /// or a SIM lock is pending, and reports ALREADY_ENABLED or ALREADY_DISABLED instead of
-        /// sending a command that changes nothing.
+        /// or a SIM lock is pending, and reports SIM_LOCK_ALREADY_ENABLED or
+        /// SIM_LOCK_ALREADY_DISABLED instead of sending a command that changes nothing.
         /// </summary>
         internal int SetSIMLock(bool enableLock, string pin)
         {           
@@ -1368,29 +1369,29 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
-                    // SimOutOfUse is tested first so that a missing or dead SIM gets NO_SIM; any
-                    // other lock except Ready counts as a pending SIM lock.
+                    // SimOutOfUse is tested first so that a missing or dead SIM gets
+                    // SIM_NOT_INSERTED; any other lock except Ready counts as a pending SIM lock.
                     if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.SimOutOfUse)
                     {
-                        return (int)Errors.EW_MAIN_NO_SIM;
+                        return (int)Errors.SIM_NOT_INSERTED;
                     }
                     else if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        return (int)Errors.EW_MAIN_SIM_LOCK;
+                        return (int)Errors.SIM_LOCKED;
                     }
                     else if (enableLock && myCard.Hardware.FacilityLockData.IsActiveSC)
                     {
                         //Already Enabled
-                        return (int)Errors.EW_MAIN_ALREADY_ENABLED;
+                        return (int)Errors.SIM_LOCK_ALREADY_ENABLED;
                     }
                     else if (!enableLock && !myCard.Hardware.FacilityLockData.IsActiveSC)
                     {
                         //Already Disabled
-                        return (int)Errors.EW_MAIN_ALREADY_DISABLED;
+                        return (int)Errors.SIM_LOCK_ALREADY_DISABLED;
                     }
                     else
                     {
@@ -1404,9 +1405,9 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            return (int)Errors.EW_MAIN_INVALID_PIN;
+                            return (int)Errors.NOT_VALID_PIN_CODE;
                         }
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
             }
         }
@@ -1422,33 +1423,33 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return false;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return false;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     // Uses IsSimInserted here, whereas SetSIMLock tests for LockType.SimOutOfUse;
-                    // both return NO_SIM but read different fields.
+                    // both return SIM_NOT_INSERTED but read different fields.
                     if (!myCard.Hardware.Lock.IsSimInserted)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SIM;
+                        err = (int)Errors.SIM_NOT_INSERTED;
                         return false;
                     }
                     if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        err = (int)Errors.EW_MAIN_SIM_LOCK;
+                        err = (int)Errors.SIM_LOCKED;
                         return false;
                     }
                     // When the facility-lock data has not been read yet, the code falls through to
-                    // RETRY_SOON.
+                    // NO_VALID_DATA.
                     if (myCard.Hardware.FacilityLockData.IsValid)
                     {
                         return myCard.Hardware.FacilityLockData.IsActiveSC;
                     }
 
-                    err = (int)Errors.EW_MAIN_RETRY_SOON;
+                    err = (int)Errors.NO_VALID_DATA;
                     return false;
             }
         }
@@ -1464,16 +1465,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return LockType.Unknown;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return LockType.Unknown;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (!myCard.Hardware.Lock.IsSimInserted)
                     {
-                        err = (int)Errors.EW_MAIN_NO_SIM;
+                        err = (int)Errors.SIM_NOT_INSERTED;
                         return LockType.Unknown;
                     }
                     
@@ -1513,7 +1514,7 @@ namespace F3507gAPI
                     }
                     else
                     {
-                        err = (int)Errors.EW_MAIN_RETRY_SOON;
+                        err = (int)Errors.NO_VALID_DATA;
                         return LockType.Unknown;
                     }
             }
@@ -1529,17 +1530,17 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if (!myCard.Hardware.Lock.IsSimInserted)
                     {
-                        return (int)Errors.EW_MAIN_NO_SIM;
+                        return (int)Errors.SIM_NOT_INSERTED;
                     }                    
                     if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        return (int)Errors.EW_MAIN_SIM_LOCK;
+                        return (int)Errors.SIM_LOCKED;
                     } 
                     if (IsValidPIN(oldPIN) && IsValidPIN(newPin))
                     {
@@ -1549,17 +1550,17 @@ namespace F3507gAPI
                     }
                     else
                     {
-                        return (int)Errors.EW_MAIN_INVALID_PIN;
+                        return (int)Errors.NOT_VALID_PIN_CODE;
                     }
                     
-                    return (int)Errors.EW_NO_ERROR;
+                    return (int)Errors.NO_ERROR;
             }
         }
 
         /// <summary>
         /// Answers a pending SIM lock. Mode 0 unlocks with a PIN; mode 1 unlocks with a PUK and
-        /// sets pin as the new PIN; any other mode is PARAM_INVALID. Either request is refused with
-        /// SIM_NOT_LOCKED when the SIM is not locked.
+        /// sets pin as the new PIN; any other mode is INVALID_PARAMETER. Either request is refused with
+        /// SIM_ALREADY_UNLOCKED when the SIM is not locked.
         /// </summary>
         internal int SIMVerify(int mode, string pin, string puk)
         {            
@@ -1567,13 +1568,13 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if (!myCard.Hardware.Lock.IsSimInserted)
                     {
-                        return (int)Errors.EW_MAIN_NO_SIM;
+                        return (int)Errors.SIM_NOT_INSERTED;
                     }
                     // Example: SIMVerify(1, "new pin", "puk") on a PUK-locked SIM sends
                     // UnlockPuk(puk, pin); note the puk-first order the card call expects.
@@ -1582,7 +1583,7 @@ namespace F3507gAPI
                         //PIN Mode
                         if (!IsValidPIN(pin))
                         {
-                            return (int)Errors.EW_MAIN_INVALID_PIN;
+                            return (int)Errors.NOT_VALID_PIN_CODE;
                         }
                         
                         // The request is sent only while the SIM reports a lock; calling it on an
@@ -1593,7 +1594,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            return (int)Errors.EW_MAIN_SIM_NOT_LOCKED;
+                            return (int)Errors.SIM_ALREADY_UNLOCKED;
                         }
                     }
                     else if (mode == 1)
@@ -1601,7 +1602,7 @@ namespace F3507gAPI
                         //PUK Mode
                         if (!IsValidPUK(puk) || !IsValidPIN(pin))
                         {
-                            return (int)Errors.EW_MAIN_INVALID_PIN;
+                            return (int)Errors.NOT_VALID_PIN_CODE;
                         }
                         
                         if(myCard.Hardware.Lock.IsSimLocked)
@@ -1610,18 +1611,18 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            return (int)Errors.EW_MAIN_SIM_NOT_LOCKED;
+                            return (int)Errors.SIM_ALREADY_UNLOCKED;
                         }
                     }
                     else
                     {
-                        return (int)Errors.EW_MAIN_PARAM_INVALID;
+                        return (int)Errors.INVALID_PARAMETER;
                     }
                     break;
             }          
             // Reached only after a PIN or PUK request was sent; the outcome arrives through the
             // unlock callbacks.
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -1638,18 +1639,18 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return data;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return data;               
                 case RadioState.Connected:
                     // Got to be to avoiced the default below
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     break;
-                // Every non-connected state, including Connecting and Idle, reports DISCONNECTED.
+                // Every non-connected state, including Connecting and Idle, reports NOT_CONNECTED.
                 default:
-                    err = (int)Errors.EW_MAIN_DISCONNECTED;
+                    err = (int)Errors.NOT_CONNECTED;
                     return data;
             }            
             data.RxBytes = myCard.Connection.Statistics.RxBytes;
@@ -1686,7 +1687,7 @@ namespace F3507gAPI
             connectType = (type == ConnectionType.Ndis);           
             if (connectType == false)
             {
-                return (int)Errors.EW_MAIN_INVALID_CONNECT;
+                return (int)Errors.OPERATION_NOT_SUPPORTED;
             }
             
             // The case order matters less than the labels: Idle is listed after default but still
@@ -1695,16 +1696,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 case RadioState.NoProfile:
-                    return (int)Errors.EW_MAIN_NO_PROFILE;
+                    return (int)Errors.NO_ACTIVE_PROFILE;
                 case RadioState.NoService:
-                    return (int)Errors.EW_MAIN_NO_SERVICE;
+                    return (int)Errors.NO_NETWORK_SERVICE;
                 case RadioState.Connecting:
                 case RadioState.Connected:
-                    return (int)Errors.EW_MAIN_ALREADY_CONNECTED;
+                    return (int)Errors.ALREADY_CONNECTED;
                 default:
                     // In the states handled by default, the reason given depends on the SIM: no
                     // SIM, PIN needed, PUK needed, or another lock.
@@ -1712,31 +1713,32 @@ namespace F3507gAPI
                     {
                             if (!myCard.Hardware.Lock.IsSimInserted)
                             {
-                                return (int)Errors.EW_MAIN_NO_SIM;
+                                return (int)Errors.SIM_NOT_INSERTED;
                             }
                             else if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.Pin)
                             {
-                                return (int)Errors.EW_MAIN_NEEDS_PIN;
+                                return (int)Errors.SIM_PIN_REQUIRED;
                             }
                             else if (myCard.Hardware.Lock.Lock == Semc.MobileComputing.Pcsw.Card.LockType.Puk)
                             {
-                                return (int)Errors.EW_MAIN_NEEDS_PUK;
+                                return (int)Errors.SIM_PUK_REQUIRED;
                             }
                             else
                             {
-                                return (int)Errors.EW_MAIN_SIM_LOCK;
+                                return (int)Errors.SIM_LOCKED;
                             }
                     }
                     // With a ready SIM in an unlisted state, the connection is simply not ready
                     // yet.
-                    return (int)Errors.EW_MAIN_CONNECT_NOT_READY;
+                    return (int)Errors.NOT_READY_TO_CONNECT;
                 case RadioState.Idle:
                     // A running network search or selection change blocks connecting; the caller
-                    // gets POLLING_OFF and has to retry once that operation has finished.
+                    // gets OPERATION_NOT_ALLOWED_IN_CURRENT_STATE and has to retry once that
+                    // operation has finished.
                     if (myCard.Network.PLMN.Searching ||
                     myCard.Network.PLMNSelection.IsSettingSelection)
                     {
-                       return (int)Errors.EW_MAIN_POLLING_OFF;
+                       return (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
                     }
                     
                     // Connection parameters are logged before connecting; the password fields are
@@ -1769,7 +1771,7 @@ namespace F3507gAPI
                                                             Convert.ToInt32(myConnectionProfileManager.ActiveProfile.AuthenticationProtocols, 10),
                                                             connectType);
                     
-                    return (int)Errors.EW_NO_ERROR;               
+                    return (int)Errors.NO_ERROR;               
             }            
         }
 
@@ -1783,24 +1785,24 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 default:                    
-                    // Nothing to end gives DISCONNECTED, which the internal callers ignore.
+                    // Nothing to end gives NOT_CONNECTED, which the internal callers ignore.
                     if (myCard.Connection.Status.IsConnected || myCard.Connection.Status.IsConnecting)
                     {                        
                         myCard.Connection.Disconnect();
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
                     else
                     {
-                        return (int)Errors.EW_MAIN_DISCONNECTED;
+                        return (int)Errors.NOT_CONNECTED;
                     }                    
             }
         }
 
         /// <summary>
         /// Asks the card to prepare a RAS entry for the active profile's APN. Starting, NoDevice
-        /// and Initializing are refused with DEVICE_MISSING; every other state, including
+        /// and Initializing are refused with NO_DEVICE; every other state, including
         /// Communicating, proceeds.
         /// </summary>
         internal int SetUpRas()
@@ -1810,11 +1812,11 @@ namespace F3507gAPI
                 case RadioState.Starting:
                 case RadioState.NoDevice:                
                 case RadioState.Initializing:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
                 default:                    
                     myCard.Connection.SetUpRas(myConnectionProfileManager.ActiveProfile.Apn);
-                    return (int)Errors.EW_NO_ERROR;
+                    return (int)Errors.NO_ERROR;
             } 
         }
 
@@ -1825,7 +1827,7 @@ namespace F3507gAPI
         internal int StartNotify(EventType e)
         {
             mySystemEventHandler.StartNotify(e);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -1834,12 +1836,12 @@ namespace F3507gAPI
         internal int StopNotify(EventType e)
         {
             mySystemEventHandler.StopNotify(e);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
         /// Copies the active profile's id, names, APN and password into a CurrentProfile record.
-        /// Without an active profile it returns id -1, empty strings and NO_PROFILE.
+        /// Without an active profile it returns id -1, empty strings and NO_ACTIVE_PROFILE.
         /// </summary>
         internal CurrentProfile GetCurrentProfile(ref int err)
         {
@@ -1852,7 +1854,7 @@ namespace F3507gAPI
                 profile.apn = curProfile.Apn;
                 profile.name = curProfile.UserName;
                 profile.password = curProfile.Password;           
-                err = (int)Errors.EW_NO_ERROR;
+                err = (int)Errors.NO_ERROR;
             }
             else
             {
@@ -1862,7 +1864,7 @@ namespace F3507gAPI
                 profile.apn = string.Empty;
                 profile.name = string.Empty;
                 profile.profileName = string.Empty;
-                err = (int)Errors.EW_MAIN_NO_PROFILE;
+                err = (int)Errors.NO_ACTIVE_PROFILE;
             }
             return profile;
         }
@@ -1888,28 +1890,28 @@ namespace F3507gAPI
                 p.authenticationProtocols = profile.AuthenticationProtocols;
                 profileList.Add(p);
             }              
-            err = (int)Errors.EW_NO_ERROR;
+            err = (int)Errors.NO_ERROR;
             return profileList;
         }
 
         /// <summary>
         /// Adds a user profile and returns the manager's result, or -1. Invalid fields and
         /// duplicate profile names are rejected before the manager is asked. A negative manager
-        /// result means there is no room and is reported as PROFILE_FULL.
+        /// result means there is no room and is reported as PROFILE_NOT_SAVED.
         /// </summary>
         internal int AddProfile(Profile newProfile, ref int err)
         {            
             
             if (IsValidProfile(newProfile) == false)
             {
-                err = (int)Errors.EW_MAIN_PROFILE_INVALID;
+                err = (int)Errors.NOT_VALID_PROFILE;
                 return -1;
             }
             // Duplicates are detected by profile name here, whereas ModifyProfile and
             // DeleteProfile look profiles up by id.
             if(myConnectionProfileManager.ProfileExists(newProfile.profileName))
             {
-                err = (int)Errors.EW_MAIN_ALREADY_ADDED;
+                err = (int)Errors.PROFILE_ALREADY_EXISTS;
                 return -1;
             }
             
@@ -1918,37 +1920,38 @@ namespace F3507gAPI
             int returnValue = myConnectionProfileManager.AddUserProfile(newProfile);
             if(returnValue < 0)
             {                
-                err = (int)Errors.EW_MAIN_PROFILE_FULL;
+                err = (int)Errors.PROFILE_NOT_SAVED;
             }
             else
             {
-                err = (int)Errors.EW_NO_ERROR;
+                err = (int)Errors.NO_ERROR;
             }
             return returnValue;      
         }
         
         /// <summary>
         /// Replaces an existing user profile identified by id. Id 0 is refused as the system
-        /// profile, the fields must pass IsValidProfile, and an unknown id gives MISSING_ID.
+        /// profile, the fields must pass IsValidProfile, and an unknown id gives
+        /// NO_PROFILE_MATCHING_ID.
         /// </summary>
         internal int ModifyProfile(Profile modifiedProfile)
         {            
             if (modifiedProfile.id == 0)
             {
-                return (int)Errors.EW_MAIN_SYSTEM_PROFILE_MODIFY;
+                return (int)Errors.CANNOT_MODIFY_STANDARD_PROFILES;
             }            
             if (IsValidProfile(modifiedProfile) == false)
             {
-                return (int)Errors.EW_MAIN_PROFILE_INVALID;
+                return (int)Errors.NOT_VALID_PROFILE;
             }            
             if (myConnectionProfileManager.ProfileExists(modifiedProfile.id))
             {
                 myConnectionProfileManager.ModifyUserProfile(modifiedProfile);
-                return (int)Errors.EW_NO_ERROR;
+                return (int)Errors.NO_ERROR;
             }
             else
             {
-                return (int)Errors.EW_MAIN_MISSING_ID;
+                return (int)Errors.NO_PROFILE_MATCHING_ID;
             }            
         }
         
@@ -1961,7 +1964,7 @@ namespace F3507gAPI
         {            
             if(id == 0) //system profile, not possible to delete
             {
-                return (int)Errors.EW_MAIN_SYSTEM_PROFILE;
+                return (int)Errors.CANNOT_DELETE_STANDARD_PROFILES;
             }
             if (myConnectionProfileManager.ProfileExists(id))
             {                
@@ -1971,11 +1974,11 @@ namespace F3507gAPI
                     myConnectionProfileManager.ProfileManualOverride = false;
                 }
                 myConnectionProfileManager.DeleteUserProfile(id);
-                return (int)Errors.EW_NO_ERROR;
+                return (int)Errors.NO_ERROR;
             }
             else
             {
-                return (int)Errors.EW_MAIN_MISSING_ID;
+                return (int)Errors.NO_PROFILE_MATCHING_ID;
             }          
         }
         
@@ -1989,19 +1992,20 @@ namespace F3507gAPI
             if (id == 0)
             {              
                 // Returning to the manager's choice requires the profiles to have been read; until
-                // then the request fails with DEVICE_NOT_READY and the override is left unchanged.
+                // then the request fails with API_NOT_READY_FOR_OPERATION and the override is left
+                // unchanged.
                 if (!myConnectionProfileManager.Reader.ProfilesReady)
                 {
-                    return (int)Errors.EW_MAIN_DEVICE_NOT_READY;
+                    return (int)Errors.API_NOT_READY_FOR_OPERATION;
                 }
                 myConnectionProfileManager.ProfileManualOverride = false;
-                // The override is already cleared at this point, so NO_PROFILE still leaves the
+                // The override is already cleared at this point, so NO_ACTIVE_PROFILE still leaves the
                 // automatic choice in effect.
                 if (!myConnectionProfileManager.HasActiveProfile)
                 {
-                    return (int)Errors.EW_MAIN_NO_PROFILE;
+                    return (int)Errors.NO_ACTIVE_PROFILE;
                 }               
-                return (int)Errors.EW_NO_ERROR;
+                return (int)Errors.NO_ERROR;
             }
             // The profile is set before the override flag, so the manual flag is only raised once
             // the chosen profile is in place.
@@ -2009,10 +2013,10 @@ namespace F3507gAPI
             {
                 myConnectionProfileManager.SetCurrentProfile(id);
                 myConnectionProfileManager.ProfileManualOverride = true;
-                return (int)Errors.EW_NO_ERROR;
+                return (int)Errors.NO_ERROR;
             }
             
-            return (int)Errors.EW_MAIN_MISSING_ID;
+            return (int)Errors.NO_PROFILE_MATCHING_ID;
         }
         
 
@@ -2026,16 +2030,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return -1;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return -1;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        err = (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        err = (int)Errors.NO_GPS_RECEIVER;
                         return -1;
                     }
                     else
@@ -2057,13 +2061,13 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        return (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        return (int)Errors.NO_GPS_RECEIVER;
                     }
                     else if(mode == GPSMode.Disabled)
                     {
@@ -2071,36 +2075,36 @@ namespace F3507gAPI
                     }
                     else if (myCard.Hardware.Radio.IsOn == false)
                     {
-                        return (int)Errors.EW_MAIN_RSSI_DISABLED;
+                        return (int)Errors.RADIO_OFF;
                     }
                     else if (myCard.Hardware.Lock.Lock != Semc.MobileComputing.Pcsw.Card.LockType.Ready)
                     {
-                        return (int)Errors.EW_MAIN_POLLING_OFF;
+                        return (int)Errors.OPERATION_NOT_ALLOWED_IN_CURRENT_STATE;
                     }
                     else if (myCard.GPS.GPSReceiverStatus.GPSReceiverOn == true)
                     {
-                        return (int)Errors.EW_GPS_ACTIVATE_ERROR;
+                        return (int)Errors.GPS_ALREADY_ENABLED;
                     }
                     else if (fixInterval < 0 || fixInterval > 60)
                     {
-                        // Example: an interval of 61 or -1 is PARAM_INVALID; 0 and 60 are both
+                        // Example: an interval of 61 or -1 is INVALID_PARAMETER; 0 and 60 are both
                         // accepted.
-                        return (int)Errors.EW_MAIN_PARAM_INVALID;
+                        return (int)Errors.INVALID_PARAMETER;
                     }
                     else if (mode == GPSMode.AssistedMEAssist || mode == GPSMode.AssistedMEBased)
                     {
                         // Both assisted modes are refused as unavailable here; LTO is not in this
                         // list, so EnableGPS accepts it while SetGPSMode refuses it.
-                        return (int)Errors.EW_GPS_NO_SERVICE_AVAILABLE;
+                        return (int)Errors.FUNCTION_NOT_SUPPORTED;
                     }
                     else if (myCard.GPS.EnableGPS(mode, fixInterval))
                     {
-                        // The card call reports success as a bool; false becomes ON_FAILED.
-                        return (int)Errors.EW_NO_ERROR;
+                        // The card call reports success as a bool; false becomes UNKNOWN.
+                        return (int)Errors.NO_ERROR;
                     }
                     else
                     {
-                        return (int)Errors.EW_GPS_ON_FAILED;
+                        return (int)Errors.UNKNOWN;
                     }                    
             }            
         }
@@ -2115,25 +2119,25 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if(myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        return (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        return (int)Errors.NO_GPS_RECEIVER;
                     }
                     else if (myCard.GPS.GPSReceiverStatus.GPSReceiverOn == false ||
                         myCard.Hardware.Radio.IsOn == false)
                     {
                         // A receiver that is already off, or a radio that is off, gives
-                        // ENABLE_TO_DISABLE rather than success.
-                        return (int)Errors.EW_GPS_ENABLE_TO_DISABLE;
+                        // GPS_RECEIVER_ALREADY_OFF rather than success.
+                        return (int)Errors.GPS_RECEIVER_ALREADY_OFF;
                     }
                     else
                     {                       
                         myCard.GPS.DisableGPS();
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
             }
         }
@@ -2141,7 +2145,7 @@ namespace F3507gAPI
         /// <summary>
         /// Changes the mode of a receiver that is already on by calling EnableGPS again with the
         /// new mode and the current fix interval. Setting the mode already in use gives
-        /// ALREADY_ACTIVE.
+        /// GPS_MODE_ALREADY_SET.
         /// </summary>
         internal int SetGPSMode(GPSMode mode)
         {
@@ -2149,36 +2153,36 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        return (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        return (int)Errors.NO_GPS_RECEIVER;
                     }
                     else if (myCard.GPS.GPSReceiverStatus.GPSReceiverOn == false)
                     {
-                        return (int)Errors.EW_GPS_ON_TO_MODE;
+                        return (int)Errors.GPS_RECEIVER_OFF;
                     }
                     else if (myCard.GPS.GPSControl.Mode == mode)
                     {
-                        return (int)Errors.EW_GPS_ALREADY_ACTIVE;
+                        return (int)Errors.GPS_MODE_ALREADY_SET;
                     }
                     else if (mode == GPSMode.LTO || mode == GPSMode.AssistedMEAssist || mode == GPSMode.AssistedMEBased)
                     {
                         // LTO and both assisted modes are refused here as unavailable services.
-                        return (int)Errors.EW_GPS_NO_SERVICE_AVAILABLE;
+                        return (int)Errors.FUNCTION_NOT_SUPPORTED;
                     }
                     else if (myCard.GPS.EnableGPS(mode, myCard.GPS.GPSControl.FixInterval))
                     {
                         // Keeping the current fix interval means only the mode changes for the
                         // running receiver.
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
                     else
                     {
-                        return (int)Errors.EW_GPS_ON_FAILED;
+                        return (int)Errors.UNKNOWN;
                     }                   
             }
         }
@@ -2192,16 +2196,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return GPSMode.Disabled;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return GPSMode.Disabled;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        err = (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        err = (int)Errors.NO_GPS_RECEIVER;
                         return GPSMode.Disabled;
                     }
                     else
@@ -2212,7 +2216,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return GPSMode.Disabled;
                         }
                     }
@@ -2229,37 +2233,37 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    return (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    return (int)Errors.NO_DEVICE;
                 case RadioState.Communicating:
-                    return (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    return (int)Errors.NO_DEVICE_ACCESS;
                 default:
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        return (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        return (int)Errors.NO_GPS_RECEIVER;
                     }
                     else if (myCard.GPS.GPSReceiverStatus.GPSReceiverOn == false)
                     {
-                        return (int)Errors.EW_GPS_ON_TO_MODE;
+                        return (int)Errors.GPS_RECEIVER_OFF;
                     }
                     else if (myCard.GPS.GPSControl.FixInterval == fixInterval)
                     {
                         // The equality test runs before the range test, so requesting the interval
-                        // already in use returns ALREADY_INTERVAL without checking the 0 to 60
-                        // range.
-                        return (int)Errors.EW_GPS_ALREADY_INTERVAL;
+                        // already in use returns GPS_FIX_INTERVAL_ALREADY_SET without checking the 0
+                        // to 60 range.
+                        return (int)Errors.GPS_FIX_INTERVAL_ALREADY_SET;
                     }
                     else if (fixInterval < 0 || fixInterval > 60)
                     {
-                        return (int)Errors.EW_MAIN_PARAM_INVALID;
+                        return (int)Errors.INVALID_PARAMETER;
                     }
                     else if (myCard.GPS.EnableGPS(myCard.GPS.GPSControl.Mode, fixInterval))
                     {
                         // Reapplies the current mode so that only the interval changes.
-                        return (int)Errors.EW_NO_ERROR;
+                        return (int)Errors.NO_ERROR;
                     }
                     else
                     {
-                        return (int)Errors.EW_GPS_ON_FAILED;
+                        return (int)Errors.UNKNOWN;
                     }                    
             }
         }
@@ -2274,16 +2278,16 @@ namespace F3507gAPI
             {
                 case RadioState.Starting:
                 case RadioState.NoDevice:
-                    err = (int)Errors.EW_MAIN_DEVICE_MISSING;
+                    err = (int)Errors.NO_DEVICE;
                     return 1;
                 case RadioState.Communicating:
-                    err = (int)Errors.EW_MAIN_DEVICE_BUSY;
+                    err = (int)Errors.NO_DEVICE_ACCESS;
                     return 1;
                 default:
-                    err = (int)Errors.EW_NO_ERROR;
+                    err = (int)Errors.NO_ERROR;
                     if (myCard.GPS.GPSDeviceFound.IsFound == false)
                     {
-                        err = (int)Errors.EW_GPS_NO_DEVICE_FOUND;
+                        err = (int)Errors.NO_GPS_RECEIVER;
                         return 1;
                     }
                     else
@@ -2294,7 +2298,7 @@ namespace F3507gAPI
                         }
                         else
                         {
-                            err = (int)Errors.EW_MAIN_RETRY_SOON;
+                            err = (int)Errors.NO_VALID_DATA;
                             return 1;
                         }
                     }                    
@@ -2304,7 +2308,7 @@ namespace F3507gAPI
         /// <summary>
         /// Looks up the text for an error code in the ErrorMsgs resources. The enum member's name
         /// is the resource key, and the current thread's culture selects the language. Codes not
-        /// defined in Errors return an empty string with PARAM_INVALID.
+        /// defined in Errors return an empty string with INVALID_PARAMETER.
         /// </summary>
         internal string GetErrorMessage(int error, ref int err)
         {
@@ -2314,17 +2318,17 @@ namespace F3507gAPI
                 if (Enum.IsDefined(typeof(Errors), error))
                 {
                     CultureInfo currentCultureInfo = Thread.CurrentThread.CurrentCulture;
-                    err = (int)Errors.EW_NO_ERROR;
-                    // Example: a defined code maps to its member name, such as EW_NO_ERROR, and
+                    err = (int)Errors.NO_ERROR;
+                    // Example: a defined code maps to its member name, such as NO_ERROR, and
                     // that name is the resource key used for the lookup.
                     return ErrorMsgs.ResourceManager.GetString(((Errors)error).ToString(), currentCultureInfo);
                 }
-                err = (int)Errors.EW_MAIN_PARAM_INVALID;             
+                err = (int)Errors.INVALID_PARAMETER;             
                 return "";
             }
             catch (SystemException)
             {
-                err = (int)Errors.EW_GPS_ON_FAILED;
+                err = (int)Errors.UNKNOWN;
                 return "";
             }
         }
@@ -2359,7 +2363,7 @@ namespace F3507gAPI
             // opening a second one.
             if (smsThread.IsAlive)
             {  //Only one instance allowed
-                return (int)Errors.EW_SMS_ALREADY_ACTIVE;
+                return (int)Errors.SMS_APP_ALREADY_STARTED;
             }
             else
             {
@@ -2372,7 +2376,7 @@ namespace F3507gAPI
                 smsThread.Start();
             }
             
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
             
         }
 
@@ -2389,7 +2393,7 @@ namespace F3507gAPI
                 
             }
                                     
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
         
         /// <summary>
@@ -2429,7 +2433,7 @@ namespace F3507gAPI
                 //Function domains are guaranteed to be up when Running is received
                 Thread.Sleep(100);
             }
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -2440,103 +2444,103 @@ namespace F3507gAPI
         internal int RegisterCallback(EventType e, DeviceInsertedEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, DeviceCommunicatingEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, RadioEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, ConnectionStatusEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, ConnectionStatisticsEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, SignalStrengthEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, NetworkStatusEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, SIMLockStatusEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, SIMUnlockEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, SIMUnlockRetryEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, FacilityLockEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, PLMNSIdentifiedEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, PLMNSelectionModeEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, GPSDeviceFoundEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, GPSStatusEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, GPSModeChangedEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int RegisterCallback(EventType e, SMSNotificationEventhandler handler)
         {
             mySystemEventHandler.RegisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -2556,103 +2560,103 @@ namespace F3507gAPI
         internal int DeregisterCallback(EventType e, DeviceInsertedEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, DeviceCommunicatingEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, RadioEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, ConnectionStatusEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, ConnectionStatisticsEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, SignalStrengthEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, NetworkStatusEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, SIMLockStatusEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, SIMUnlockEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, SIMUnlockRetryEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, FacilityLockEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, PLMNSIdentifiedEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, PLMNSelectionModeEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, GPSDeviceFoundEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, GPSStatusEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, GPSModeChangedEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         internal int DeregisterCallback(EventType e, SMSNotificationEventhandler handler)
         {
             mySystemEventHandler.DeregisterCallback(e, handler);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
         
         /// <summary>
@@ -2662,7 +2666,7 @@ namespace F3507gAPI
         internal int DisableLogging()
         {            
             myCard.SetLogLevel(LogLevels.None);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -2673,7 +2677,7 @@ namespace F3507gAPI
         {            
             myCard.SetLogLevel(LogLevels.Api|LogLevels.Ip|LogLevels.Serial
                         |LogLevels.Raw|LogLevels.Card|LogLevels.Driver);
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -2689,7 +2693,7 @@ namespace F3507gAPI
                 // enum.
                 return 1;
             }
-            return (int)Errors.EW_NO_ERROR;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>

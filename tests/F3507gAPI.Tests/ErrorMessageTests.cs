@@ -1,5 +1,4 @@
 using System;
-using F3507gAPI.Resources;
 using Xunit;
 
 namespace F3507gAPI.Tests
@@ -22,19 +21,6 @@ namespace F3507gAPI.Tests
             }
             Assert.Equal("", Device.GetErrorMessage(4242, ref err));
             Assert.Equal(1010, err);
-        }
-
-        [Fact]
-        public void EveryNameOfACodeHasTheMessage()
-        {
-            // A code with two names prints as either of them.
-            foreach (string name in Enum.GetNames(typeof(Errors)))
-            {
-                string message = ErrorMsgs.ResourceManager.GetString(name);
-                Assert.False(String.IsNullOrEmpty(message), name);
-                string original = ((Errors)Enum.Parse(typeof(Errors), name)).ToString();
-                Assert.Equal(ErrorMsgs.ResourceManager.GetString(original), message);
-            }
         }
     }
 }
