@@ -1173,9 +1173,6 @@ namespace F3507gAPI
         /// </summary>
         internal int GetPLMNSelection()
         {            
-            // Stays 0 and is returned as the success value; the caller has to tell it apart from
-            // the positive or negative error codes returned by the other paths.
-            int searchMode = 0;
             switch (myGsmStateMachine.State)
             {
                 case RadioState.Starting:
@@ -1225,7 +1222,7 @@ namespace F3507gAPI
 
             myCard.Network.GetPLMNList();   //The Plmn list is retrieved with series of 3 events
                                             //ending with NetworkStatus->PlmnListComplete
-            return searchMode;
+            return (int)Errors.NO_ERROR;
         }
 
         /// <summary>
@@ -1662,7 +1659,6 @@ namespace F3507gAPI
         private void SetAuthenticationProtocols()
         {
             PapChapEntry myPapChapEntry = new PapChapEntry();
-            StringBuilder protocols = new StringBuilder();
             myPapChapEntry.index = 1; //Only one possible, default profile can't be deleted
             myPapChapEntry.bearerType = 1;
             myPapChapEntry.userID = myConnectionProfileManager.ActiveProfile.UserName;
@@ -1879,8 +1875,7 @@ namespace F3507gAPI
             List<ConnectionProfile> customizedProfiles = myConnectionProfileManager.CustomizedProfilesData.ProfileList;
             foreach (ConnectionProfile profile in customizedProfiles)
             {
-                Profile p;
-                p = new Profile();
+                Profile p = new Profile();
                 p.id = profile.ID;
                 p.apn = profile.Apn;
                 p.name = profile.UserName;
@@ -2685,9 +2680,7 @@ namespace F3507gAPI
         /// </summary>
         internal int WriteLogToFile(string fileName)
         {
-            bool retVal;
-            retVal = Semc.MobileComputing.Pcsw.Card.Log.TheLog().SaveLog(fileName);
-            if (retVal == false)
+            if (!Semc.MobileComputing.Pcsw.Card.Log.TheLog().SaveLog(fileName))
             {
                 // A failed save returns the plain value 1 rather than a named code from the Errors
                 // enum.
