@@ -272,9 +272,9 @@ namespace F3507gAPI
                 {
                     if (profile.MobileCountryCode == countryCode)
                     {
-                        foreach (int mcc in profile.MobileNetworkCodes)
+                        foreach (int mnc in profile.MobileNetworkCodes)
                         {
-                            if (mcc == networkCode)
+                            if (mnc == networkCode)
                             {
                                 Log.API(string.Format("Found MCC {0} MNC {1} match : Operator {2}", countryCode, networkCode, profile.Name));
                                 Log.API(string.Format("APN: {0}, username: {1}", profile.Apn, profile.UserName));
@@ -289,9 +289,9 @@ namespace F3507gAPI
             {
                 if (profile.MobileCountryCode == countryCode)
                 {
-                    foreach (int mcc in profile.MobileNetworkCodes)
+                    foreach (int mnc in profile.MobileNetworkCodes)
                     {
-                        if (mcc == networkCode)
+                        if (mnc == networkCode)
                         {
                             Log.API(string.Format("Found MCC {0} MNC {1} match : Operator {2}", countryCode, networkCode, profile.Name));
                             Log.API(string.Format("APN: {0}, username: {1}", profile.Apn, profile.UserName));

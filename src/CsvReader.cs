@@ -61,9 +61,7 @@ namespace F3507gAPI
         }
         private int[] ParseMobileNetworkCodeString(string mncString, bool threeDigit)
         {
-            string mncs = mncString;
-
-            string[] strParts = mncs.Split(';');
+            string[] strParts = mncString.Split(';');
             int[] intParts = new int[strParts.Length];
             for (int i = 0; i < strParts.Length; i++)
             {
@@ -126,7 +124,7 @@ namespace F3507gAPI
                                 profile.DnsAddress = stringConnectionList[index + 6];
 
                             if (stringConnectionList.Length > index + 7)
-                                profile.AutoLoad = (stringConnectionList[index + 7] == "1" ? true : false);
+                                profile.AutoLoad = (stringConnectionList[index + 7] == "1");
 
                             bool setNone = false;
                             bool setPAP = false;
