@@ -5,7 +5,7 @@ namespace F3507gAPI
     /// causes the card reports for a failed or ended data session, and the API's own connection
     /// errors. Each is the Errors value of the same meaning.
     /// </summary>
-    internal static class UserData
+    internal static class ConnectionErrorCodes
     {
         internal const int SM_CAUSE_01 = (int)Errors.MISSING_OR_UNKNOWN_APN;                    // Unknown or missing access point name
         internal const int SM_CAUSE_02 = (int)Errors.UNKNOWN_PDP_ADDRESS_OR_PDP_TYPE;           // Unknown PDP address or type
